@@ -1,0 +1,12 @@
+namespace Valbedor.BLE
+{
+	/// <summary>
+	/// Holds no state or behaviour.
+	/// </summary>
+	public class DeviceSettings
+	{
+		public DeviceSettings()
+		{
+		}
+	}
+}

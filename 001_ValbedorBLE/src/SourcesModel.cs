@@ -1,0 +1,26 @@
+namespace Valbedor.BLE
+{
+    /// <summary>
+    /// Holds six strings fixed when it is built. All fields are private and nothing reads them
+    /// inside this class.
+    /// </summary>
+    public class SourcesModel
+    {
+        string number;
+        string source;
+        string input;
+        string legend;
+        string ctype;
+        string address;
+
+        public SourcesModel(string Number, string Source, string Input, string Legend, string CType, string Address)
+        {
+            number = Number;
+            source = Source;
+            input = Input;
+            legend = Legend;
+            ctype = CType;
+            address = Address;
+        }
+    }
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+
+namespace Valbedor.BLE
+{
+    public static class Utils
+    {
+        /// <summary>
+        /// Returns default(T) (null or false) when the delay wins; the original task is not
+        /// cancelled.
+        /// </summary>
+        public static async Task<T> WithTimeout<T>(this Task<T> task, int timeoutInMilliseconds)
+        {
+            var retTask = await Task.WhenAny(task, Task.Delay(timeoutInMilliseconds)).ConfigureAwait(false);
+            return retTask is Task<T> ? task.Result : default(T);
+        }
+
+        public static Task<T> WithTimeout<T>(this Task<T> task, TimeSpan timeout) => WithTimeout<T>(task, (int)timeout.TotalMilliseconds);
+
+
+        /// <summary>
+        /// Splits on whitespace, keeping text in ", ' or ` quotes as one item without the quotes. A
+        /// backslash inside quotes skips the next char but stays in the result. Example: a "b c"
+        /// gives [a, b c].
+        /// </summary>
+        public static string[] SmartSplit(string line)
+        {
+            List<string> rtrn = new List<string>();
+            int pos = 0;
+            bool incode = false;
+            char splitter = '\"';
+            int start = -1;
+            while (pos < line.Length)
+            {
+                if (!incode)
+                {
+                    if (start == -1)
+                    {
+                        if (line[pos] == ' ' || line[pos] == '\t' || line[pos] == '\n')
+                        { pos++; continue; }
+                        if (line[pos] == '\"' || line[pos] == '\'' || line[pos] == '`')
+                        {
+                            splitter = line[pos];
+                            start = ++pos;
+                            incode = true;
+                            continue;
+                        }
+                        start = pos++;
+                        continue;
+                    }
+                    if (line[pos] == ' ' || line[pos] == '\t' || line[pos] == '\n')
+                    {
+                        rtrn.Add(line.Substring(start, pos - start));
+                        start = -1;
+                        pos++;
+                        continue;
+                    }
+                    pos++;
+                    continue;
+                }
+                else
+                {
+                    if (line[pos] == '\\')
+                    {
+                        pos += 2;
+                        continue;
+                    }
+                    if (line[pos] == splitter)
+                    {
+                        rtrn.Add(line.Substring(start, pos - start));
+                        start = -1;
+                        incode = false;
+                    }
+                    pos++;
+                    continue;
+                }
+            }
+            if (start != -1) rtrn.Add(line.Substring(start, pos - start));
+            return rtrn.ToArray();
+        }
+
+        static public KeyValuePair<string, string> KeyValueSplit(string param)
+        {
+            // Key is the text before the first ':', value everything after it with double quotes
+            // removed. Example: ssid:"home" gives (ssid, home). A missing part gives ("", "").
+            Match getInner = Regex.Match(param, @"^([^:]+)");
+            Match getOuter = Regex.Match(param, @":(.*)");
+
+            string GroupOne = getInner.Groups[1].Value;
+            string GroupTwo = getOuter.Groups[1].Value.Replace("\"", "");
+
+            if (String.IsNullOrEmpty(GroupOne) || String.IsNullOrEmpty(GroupTwo))
+                return new KeyValuePair<string, string>("", "");
+
+            return new KeyValuePair<string, string>(GroupOne, GroupTwo);
+        }
+
+
+    }
+}

@@ -1,0 +1,19 @@
+using System.Threading.Tasks;
+
+namespace Valbedor
+{
+    /// <summary>
+    /// Stores and reads plain text files by name. The implementation decides which folder is used.
+    /// </summary>
+    public interface ISaveAndLoad
+    {
+        Task SaveTextAsync(string filename, string text);
+        Task<string> LoadTextAsync(string filename);
+        /// <summary>
+        /// Returns true if the file exists.
+        /// </summary>
+        /// <returns>The file exists.</returns>
+        /// <param name="filename">Filename.</param>
+        bool FileExists(string filename);
+    }
+}

@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using BLE.Client;
+
+using BLE.Client.Extensions;
+using Plugin.BLE.Abstractions.Contracts;
+
+namespace Valbedor
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SourceControl : ContentView
+    {
+        public SourceControl()
+        {
+            InitializeComponent();
+        }
+    }
+}
