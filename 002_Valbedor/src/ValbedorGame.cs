@@ -2260,7 +2260,7 @@ namespace Valbedor
         {
             // One alpha-blended batch for the whole frame. Draw order is the layer order, so later
             // calls appear on top.
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
             int eships = 0;
             int pships = 0;
@@ -2671,7 +2671,7 @@ namespace Valbedor
                     {
                         // Battles in ReadyToBegin always show the single OK dialogue, whatever the
                         // flag says.
-                        if (!doubleButtonDialogue || (currentBattle != null && currentBattle.LastStage == BattleStage.ReadyToBegin))
+                        if (!doubleButtonDialogue || (currentBattle != null && currentBattle.LastStage == BattleStage.Beginning))
                         {
                             spriteBatch.Draw(dialogueOneTex, new Vector2(418, 187), Color.White);
                             if (Vector2.DistanceSquared(cursorPos, new Vector2(615, 425)) < 1600)
