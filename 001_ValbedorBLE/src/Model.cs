@@ -11,6 +11,9 @@ namespace Valbedor.BLE {
     {
         Disconnected,
         Connected,
+        NotConnected,
+        Connecting,
+        Disconnecting,
     }
 
 }

@@ -292,7 +292,7 @@ namespace Valbedor
         {
             // On disconnect every handler added in StartEventWatcher is removed, so the same
             // watcher can be restarted cleanly for the next connection.
-            if (BLEConnectState == BleConnectState.ConnectStateDisconnected)
+            if (BLEConnectState == BleConnectState.Disconnected)
             {
                 DeviceStatusModel.Instance.PropertyChanged -= DeviceStatus_PropertyChanged;
                 NetworkModel.Instance.PropertyChanged -= NetworkModel_PropertyChanged;

@@ -409,7 +409,7 @@ namespace Valbedor
         {
             // When the BLE link drops, handlers are removed and the app returns to the root page,
             // since the wizard cannot go on without the device.
-            if (BLEConnectState == BleConnectState.Disonnected)
+            if (BLEConnectState == BleConnectState.Disconnected)
             {
                 //Unsubscribe
                 Unsubscribe();
