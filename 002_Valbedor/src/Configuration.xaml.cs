@@ -4,10 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Valbedor.BLE;
-using Valbedor.Resources;
 
-using static Valbedor.Resources.GlobalData;
-using static Valbedor.Resources.Settings;
 
 namespace Valbedor
 {

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Valbedor.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -7,6 +7,7 @@ using Valbedor.BLE;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static Valbedor.BLE.ControlModel;
+using SourceItemModel = Valbedor.BLE.ControlModel.SourceItemModel;
 
 namespace Valbedor
 {

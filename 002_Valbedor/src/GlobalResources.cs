@@ -369,6 +369,7 @@ namespace Valbedor
             if (n == 8)
             {
                 n = 0;
+                Application.Current.MainPage.Navigation.PushModalAsync(new Development());
             }
         }
         private async void DevCommandToSend(string value)

@@ -4,6 +4,7 @@ namespace Valbedor
 {
     /// <summary>
     /// Stores and reads plain text files by name. The implementation decides which folder is used.
+    /// Platform file storage for text, addressed by file name only.
     /// </summary>
     public interface ISaveAndLoad
     {

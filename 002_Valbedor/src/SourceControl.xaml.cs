@@ -1,8 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BLE.Client;
 
-using BLE.Client.Extensions;
 using Plugin.BLE.Abstractions.Contracts;
 
 namespace Valbedor

@@ -1,0 +1,42 @@
+using System;
+using Xamarin.Forms;
+
+namespace Valbedor
+{
+    /// <summary>
+    /// The main page once a product is connected: Control in the detail, and a menu that switches
+    /// to Configuration and Advanced. Tapping the menu's title eight times opens Development.
+    /// </summary>
+    public class RootMasterDetailPage : FlyoutPage
+    {
+        public RootMasterDetailPage()
+        {
+            NavigationPage.SetHasNavigationBar(this, false);
+            NavigationPage.SetHasBackButton(this, false);
+
+            var title = new Label { Text = "MENU", Style = (Style)Application.Current.Resources["Label_Heading"] };
+            title.GestureRecognizers.Add(new TapGestureRecognizer { Command = GlobalResources.Current.ShowDevCommand });
+            var menu = new StackLayout { Padding = 20, Spacing = 10, Children = { title } };
+            AddMenuItem(menu, "CONTROL", () => new Control());
+            AddMenuItem(menu, "CONFIGURATION", () => new Configuration());
+            AddMenuItem(menu, "ADVANCED", () => new Advanced());
+
+            Flyout = new ContentPage { Title = "Menu", Content = menu };
+            Detail = new Control();
+        }
+
+        void AddMenuItem(StackLayout menu, string text, Func<Page> page)
+        {
+            menu.Children.Add(new Button
+            {
+                Text = text,
+                Style = (Style)Application.Current.Resources["buttonLight"],
+                Command = new Command(() =>
+                {
+                    Detail = page();
+                    IsPresented = false;
+                })
+            });
+        }
+    }
+}
