@@ -3,6 +3,7 @@
 // each page shown, pushed or popped and each alert. "dotnet run --project stubs/Host" starts it;
 // it runs until stopped.
 using System;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -35,39 +36,54 @@ namespace Valbedor.Host
             PlatformServices.UiThread.Post(_ =>
             {
                 App = new App();
-                App.ModalPushed += (s, e) => Show("Modal shown", e.Modal);
-                App.ModalPopped += (s, e) => Console.WriteLine("Modal closed: " + e.Modal.GetType().Name);
                 var navigation = (NavigationPage)App.MainPage;
-                navigation.Pushed += (s, e) => Show("Pushed", e.Page);
-                navigation.Popped += (s, e) => Console.WriteLine("Popped: " + e.Page.GetType().Name);
-                navigation.PoppedToRoot += (s, e) => Console.WriteLine("Popped to root: " + navigation.CurrentPage.GetType().Name);
+                App.ModalPushed += (s, e) => Shown("Modal shown: " + e.Modal.GetType().Name);
+                App.ModalPopped += (s, e) => Shown("Modal closed: " + e.Modal.GetType().Name);
+                navigation.Pushed += (s, e) => Shown("Pushed: " + e.Page.GetType().Name);
+                navigation.Popped += (s, e) => Shown("Popped: " + e.Page.GetType().Name);
+                navigation.PoppedToRoot += (s, e) => Shown("Popped to root");
                 ((IVisualElementController)navigation).IsPlatformEnabled = true;
                 navigation.Layout(Screen);
                 App.SendStart();
-                ((IPageController)navigation).SendAppearing();
-                Console.WriteLine("Shown: " + navigation.CurrentPage.GetType().Name);
+                Shown("Started");
                 started.SetResult(App);
             }, null);
             return started.Task;
         }
 
-        private static void Show(string what, Page page)
+        private static Page[] visible = new Page[0];
+
+        /// <summary>
+        /// What a phone's renderer does after each navigation: lays out the page now on screen
+        /// (and a main page's detail), and tells the pages that left the screen and those that
+        /// came on it.
+        /// </summary>
+        private static void Shown(string what)
         {
-            ((IVisualElementController)page).IsPlatformEnabled = true;
-            page.Layout(Screen);
-            Console.WriteLine(what + ": " + page.GetType().Name);
-            if (page is FlyoutPage main)
+            Console.WriteLine(what);
+            var navigation = (NavigationPage)App.MainPage;
+            var top = navigation.Navigation.ModalStack.LastOrDefault() ?? navigation.CurrentPage;
+            var now = top is FlyoutPage main ? new[] { top, main.Detail } : new[] { top };
+            foreach (var page in visible.Except(now))
             {
-                main.Detail.Layout(Screen);
-                main.PropertyChanged += (s, e) =>
-                {
-                    if (e.PropertyName == nameof(FlyoutPage.Detail))
-                    {
-                        main.Detail.Layout(Screen);
-                        Console.WriteLine("Shown: " + main.Detail.GetType().Name);
-                    }
-                };
+                ((IPageController)page).SendDisappearing();
             }
+            foreach (var page in now.Except(visible))
+            {
+                ((IVisualElementController)page).IsPlatformEnabled = true;
+                page.Layout(Screen);
+                ((IPageController)page).SendAppearing();
+                if (page is FlyoutPage flyout)
+                {
+                    flyout.PropertyChanged += (s, e) =>
+                    {
+                        if (e.PropertyName == nameof(FlyoutPage.Detail) && visible.Contains(flyout))
+                            Shown("Shown: " + flyout.Detail.GetType().Name);
+                    };
+                }
+            }
+            visible = now;
+            Console.WriteLine("On screen: " + string.Join(", ", now.Select(p => p.GetType().Name)));
         }
     }
 }

@@ -60,11 +60,13 @@ namespace Plugin.BLE
         public event EventHandler<DeviceEventArgs> DeviceDiscovered;
 
         /// <summary>
-        /// Runs until ScanTimeout passes or the scan is stopped; the product is reported once, a
-        /// moment after the start, when it is in range and advertises one of the services asked for.
+        /// Runs until ScanTimeout passes, the scan is stopped or a new scan replaces it; the product
+        /// is reported once, a moment after the start, when it is in range and advertises one of
+        /// the services asked for.
         /// </summary>
         public async Task StartScanningForDevicesAsync(Guid[] serviceUuids)
         {
+            scan?.Cancel();
             var token = (scan = new CancellationTokenSource(ScanTimeout)).Token;
             try
             {

@@ -107,7 +107,10 @@ namespace Valbedor.Tests
         [Fact]
         public void BattleFoughtToTheEndGivesVictoryOrDefeat()
         {
+            // At a hit rate of 0.5 every first-strike shot hits.
             Board board = ValbedorGame.activeSystem.board;
+            Player.HitFreq = 0.5;
+            ValbedorGame.eFleets[0].HitFreq = 0.5;
             Fleet weak = new Fleet(5, 0.2, board.Hexes[6, 11], ValbedorFaction.Enemy);
             Battle won = new Battle(Player, weak, ValbedorFaction.Player);
             won.updateBattle(true);

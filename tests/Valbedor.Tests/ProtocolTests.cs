@@ -2,10 +2,9 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Plugin.BLE;
-using Plugin.BLE.Abstractions.Contracts;
 using Valbedor.BLE;
-using Valbedor.Host;
 using Xunit;
+using static Valbedor.Tests.Phone;
 
 namespace Valbedor.Tests
 {
@@ -14,37 +13,6 @@ namespace Valbedor.Tests
     /// </summary>
     public class ProtocolTests
     {
-        protected static SimulatedProduct Product => ((SimulatedBluetoothLE)CrossBluetoothLE.Current).Product;
-
-        /// <summary>
-        /// Scans and connects as Discovery does, unless the link is already up.
-        /// </summary>
-        protected static async Task<SimulatedProduct> Connect()
-        {
-            PlatformServices.Init();
-            Product.FactoryReset();
-            Product.Answering = true;
-            if (Base.ConnectState != BleConnectState.Connected)
-            {
-                var found = new TaskCompletionSource<IDevice>();
-                EventHandler<IDevice> onFound = (s, d) => found.TrySetResult(d);
-                Base.DeviceFoundEvent += onFound;
-                _ = Base.BleStartScan();
-                var device = await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
-                Base.DeviceFoundEvent -= onFound;
-                Assert.True(await Base.BleConnectDevice(device));
-            }
-            return Product;
-        }
-
-        protected static async Task Until(Func<bool> condition, int seconds = 5)
-        {
-            for (var end = DateTime.Now.AddSeconds(seconds); !condition(); await Task.Delay(20))
-            {
-                Assert.True(DateTime.Now < end, "timed out");
-            }
-        }
-
         [Fact]
         public async Task DeviceInformationReadsSerialProductAndVersions()
         {
@@ -217,6 +185,62 @@ namespace Valbedor.Tests
             Assert.Equal(0.44, ControlModel.Instance.VolumeProgress, 3);
             product.Notify("!RDY");
             await Until(() => !DeviceStatusModel.Instance.IsBooting);
+        }
+
+        [Fact]
+        public async Task ConfigurationIsReadFromAndStoredOnTheProduct()
+        {
+            var product = await Connect();
+            product.Config["devicename"] = "Living Room";
+            product.Config["volstart"] = "40";
+            product.Config["volmax"] = "80";
+            product.Config["btvolctrl"] = "on";
+            product.Config["productaddr"] = "3A";
+            var config = ConfigurationModel.Instance;
+            await config.Config_GetConfig();
+            await config.Config_GetSystemProductAddress();
+            Assert.Equal(("Living Room", "Living Room"), (config.DeviceName, config.DeviceNameTitle));
+            Assert.Equal((13, 52, true, true), (config.VolStart, config.VolMax, config.BTVolCtrl, config.WiFi));
+            Assert.Equal(("40", "80", "3A"), (config.StartVolumeValues[config.VolStart], config.MaxVolumeValues[config.VolMax], config.Address[config.ProductAddr]));
+
+            config.DeviceName = "Den";
+            config.BTVolStart = 0;
+            config.AutoUpdate = false;
+            config.SystemAddr = 7;
+            foreach (var key in new[] { "devicename", "btvolstart", "autoupdate", "systemaddr" })
+            {
+                var stored = await config.Store_ConfigItem(key);
+                Assert.True(stored.Successful, key);
+            }
+            Assert.Equal(("Den", "27", "off", "8A"), (product.Config["devicename"], product.Config["btvolstart"], product.Config["autoupdate"], product.Config["systemaddr"]));
+            Assert.Equal("Den", config.DeviceNameTitle);
+            Assert.Equal("Bluetooth Start Volume", (await config.Store_ConfigItem("btvolstart")).Item);
+        }
+
+        [Fact]
+        public async Task WizardFlagIsSetByCompletingSetupAndClearedByFactoryReset()
+        {
+            var product = await Connect();
+            Assert.False(await ConfigurationModel.Config_GetWizard());
+            await ConfigurationModel.Instance.Config_WizardComplete();
+            Assert.True(await ConfigurationModel.Config_GetWizard());
+            product.Config["devicename"] = "Den";
+            await ConfigurationModel.Instance.FactoryReset();
+            Assert.False(await ConfigurationModel.Config_GetWizard());
+            Assert.Equal("Valbedor", product.Config["devicename"]);
+        }
+
+        [Fact]
+        public async Task ConfigurationErrorsLeaveValuesAndReportFailure()
+        {
+            var product = await Connect();
+            var config = ConfigurationModel.Instance;
+            await config.Config_GetMHR();
+            product.Config.Remove("mhr");
+            config.MHR = true;
+            await config.Config_GetMHR();
+            Assert.True(config.MHR);
+            Assert.False((await config.Store_ConfigItem("mhr")).Successful);
         }
     }
 }

@@ -1,0 +1,121 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Plugin.BLE.Abstractions;
+using Valbedor.BLE;
+using Valbedor.Host;
+using Xamarin.Forms;
+using Xunit;
+using static Valbedor.Tests.Phone;
+
+namespace Valbedor.Tests
+{
+    /// <summary>
+    /// The app's start and connection jobs, through App as the host starts it, against the
+    /// simulated product.
+    /// </summary>
+    public class AppTests
+    {
+        [Fact]
+        public async Task EveryPageAndViewLoadsItsXamlAndResources()
+        {
+            await ConnectFromDiscovery<RootMasterDetailPage>(wizardDone: true);
+            var views = typeof(App).Assembly.GetTypes()
+                .Where(t => (typeof(Page).IsAssignableFrom(t) || typeof(ContentView).IsAssignableFrom(t)) && !t.IsAbstract && t != typeof(App) && t.GetConstructor(Type.EmptyTypes) != null)
+                .ToList();
+            Assert.True(views.Count > 40);
+            await Ui(() =>
+            {
+                foreach (var type in views)
+                {
+                    Activator.CreateInstance(type);
+                }
+            });
+        }
+
+        [Fact]
+        public async Task DiscoveryScansAndListsTheProductOnce()
+        {
+            var discovery = await Home();
+            var vm = (DiscoveryViewModel)discovery.BindingContext;
+            await Until(() => vm.DeviceList.Count == 1);
+            Assert.Equal("Valbedor", vm.DeviceList[0].Name);
+            Assert.True(vm.DevicesFound && vm.IsScanning);
+
+            // The scan ends (here: cut short) with the product listed, and a rescan lists it once.
+            Base.BleStopScan();
+            await Until(() => !vm.IsScanning);
+            Assert.False(vm.NoDevicesFound);
+            await Ui(() => vm.SearchDevice.Execute(null));
+            await Until(() => vm.IsScanning && vm.DeviceList.Count == 1);
+
+            Product.InRange = false;
+            Base.BleStopScan();
+            await Until(() => !vm.IsScanning);
+            await Ui(() => vm.SearchDevice.Execute(null));
+            await Until(() => vm.IsScanning);
+            Base.BleStopScan();
+            await Until(() => vm.NoDevicesFound);
+            Assert.Empty(vm.DeviceList);
+        }
+
+        [Fact]
+        public async Task ConnectingOpensTheWizardUntilSetupIsDone()
+        {
+            var wizard = await ConnectFromDiscovery<Wizard>(wizardDone: false);
+            Assert.Contains("?PID", Product.Received);
+            Assert.NotNull(wizard.BindingContext as WizardViewModel);
+            await ConnectFromDiscovery<RootMasterDetailPage>(wizardDone: true);
+            Assert.IsType<Control>(((RootMasterDetailPage)Top).Detail);
+            Assert.Equal(BleConnectState.Connected, Base.ConnectState);
+        }
+
+        [Fact]
+        public async Task ProductRefusingTheConnectionGivesConnectionFailed()
+        {
+            var discovery = await Home();
+            var vm = (DiscoveryViewModel)discovery.BindingContext;
+            await Until(() => vm.DeviceList.Count == 1);
+            Product.Connectable = false;
+            int alerts = PhoneServices.Alerts.Count;
+            await Ui(() => vm.ConnectSelectedCommand.Execute(vm.DeviceList[0]));
+            await Until(() => PhoneServices.Alerts.Count > alerts, 10);
+            Assert.StartsWith("Alert: Connection Failed", PhoneServices.Alerts.Last());
+            Assert.IsType<Discovery>(Top);
+        }
+
+        [Fact]
+        public async Task BluetoothOffShowsEnableBluetoothUntilItIsOnAgain()
+        {
+            await Home();
+            Radio.SetState(BluetoothState.Off);
+            await Until(() => Top is EnableBLE);
+            Radio.SetState(BluetoothState.On);
+            await Until(() => Top is Discovery);
+        }
+
+        [Fact]
+        public async Task SilentProductFailsThePingAndTheAppReturnsToDiscovery()
+        {
+            await ConnectFromDiscovery<RootMasterDetailPage>(wizardDone: true);
+            await Until(() => GlobalResources.Current.IsFetched_Control, 15);
+            int alerts = PhoneServices.Alerts.Count;
+            Product.Answering = false;
+            await Until(() => PhoneServices.Alerts.Count > alerts, 75);
+            Assert.StartsWith("Alert: Lost Connection", PhoneServices.Alerts.Last());
+            await Until(() => Top is Discovery);
+            Assert.Equal(BleConnectState.Disconnected, Base.ConnectState);
+            Assert.False(GlobalResources.Current.IsFetched_Control);
+            Assert.Empty(GlobalResources.Current.CommsLog);
+        }
+
+        [Fact]
+        public async Task SettingsShowsTheAppVersionAndBuild()
+        {
+            var discovery = await Home();
+            await Ui(() => ((DiscoveryViewModel)discovery.BindingContext).ShowSettingsCommand.Execute(null));
+            await Until(() => Top is Settings && Top.BindingContext is SettingsViewModel);
+            Assert.Equal("1.0.0 Build: 0", ((SettingsViewModel)Top.BindingContext).VersionBuild);
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Plugin.BLE;
+using Plugin.BLE.Abstractions;
+using Plugin.BLE.Abstractions.Contracts;
+using Valbedor.BLE;
+using Valbedor.Host;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Valbedor.Tests
+{
+    /// <summary>
+    /// The phone the tests hold: the app as the host starts it, the radio and the product in
+    /// reach, and the user's taps, run on the UI thread.
+    /// </summary>
+    public static class Phone
+    {
+        public static SimulatedBluetoothLE Radio => (SimulatedBluetoothLE)CrossBluetoothLE.Current;
+        public static SimulatedProduct Product => Radio.Product;
+        public static NavigationPage Navigation => (NavigationPage)Application.Current.MainPage;
+        public static Page Top => Navigation.Navigation.ModalStack.LastOrDefault() ?? Navigation.CurrentPage;
+
+        /// <summary>
+        /// The app started and back on Discovery, disconnected, with a product fresh from the factory.
+        /// </summary>
+        public static async Task<Discovery> Home()
+        {
+            if (Program.App == null)
+            {
+                await Program.Start();
+            }
+            PhoneServices.AnswerAlert = alert => alert.Accept != null;
+            PhoneServices.AnswerActionSheet = sheet => sheet.Cancel;
+            if (Radio.State != BluetoothState.On)
+            {
+                Radio.SetState(BluetoothState.On);
+            }
+            if (Base.ConnectState == BleConnectState.Connected)
+            {
+                await Base.BleDisconnectDevice();
+            }
+            Product.FactoryReset();
+            Product.InRange = Product.Connectable = Product.Answering = true;
+            Product.MainUpdate = Product.NetUpdate = null;
+            await Ui(async () =>
+            {
+                while (Navigation.Navigation.ModalStack.Count > 0)
+                    await Navigation.Navigation.PopModalAsync(false);
+                await Navigation.PopToRootAsync(false);
+            });
+            await Until(() => Top is Discovery);
+            var discovery = (Discovery)Top;
+            var vm = (DiscoveryViewModel)discovery.BindingContext;
+            if (!vm.IsScanning)
+            {
+                await Ui(() => vm.SearchDevice.Execute(null));
+            }
+            return discovery;
+        }
+
+        /// <summary>
+        /// Taps the product in Discovery's list, as the user does, and waits for the page it leads to.
+        /// </summary>
+        public static async Task<T> ConnectFromDiscovery<T>(bool wizardDone) where T : Page
+        {
+            var discovery = await Home();
+            Product.Config["wizard"] = wizardDone ? "on" : "off";
+            var vm = (DiscoveryViewModel)discovery.BindingContext;
+            await Until(() => vm.DeviceList.Count == 1);
+            await Ui(() => vm.ConnectSelectedCommand.Execute(vm.DeviceList[0]));
+            await Until(() => Top is T, 15);
+            return (T)Top;
+        }
+
+        /// <summary>
+        /// From Discovery, scans and connects as Discovery does, but without the pages it opens.
+        /// </summary>
+        public static async Task<SimulatedProduct> Connect()
+        {
+            await Home();
+            var found = new TaskCompletionSource<IDevice>();
+            EventHandler<IDevice> onFound = (s, d) => found.TrySetResult(d);
+            Base.DeviceFoundEvent += onFound;
+            _ = Base.BleStartScan();
+            var device = await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            Base.DeviceFoundEvent -= onFound;
+            Assert.True(await Base.BleConnectDevice(device));
+            return Product;
+        }
+
+        public static Task Ui(Action action) => PlatformServices.UiThread.Invoke(() => { action(); return Task.CompletedTask; });
+
+        public static Task Ui(Func<Task> action) => PlatformServices.UiThread.Invoke(action);
+
+        public static async Task Until(Func<bool> condition, int seconds = 5)
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); !condition(); await Task.Delay(20))
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+            }
+        }
+    }
+}
