@@ -1,5 +1,5 @@
 // Stand-in for the CarouselView.FormsPlugin carousel (package not served): it holds the item
-// views, shows the one at Position, gives every item its own BindingContext and runs
+// views, shows the one at Position, lets every item take its BindingContext and runs
 // PositionSelectedCommand when the position changes. No swiping, arrows or indicators.
 using System.Collections;
 using System.Linq;
@@ -13,7 +13,7 @@ namespace CarouselView.FormsPlugin.Abstractions
     public class CarouselViewControl : ContentView
     {
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(CarouselViewControl),
-            propertyChanged: (b, o, n) => ((CarouselViewControl)b).ShowPosition());
+            propertyChanged: (b, o, n) => ((CarouselViewControl)b).ShowItems());
         public static readonly BindableProperty PositionProperty = BindableProperty.Create(nameof(Position), typeof(int), typeof(CarouselViewControl), 0, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((CarouselViewControl)b).PositionChanged());
         public static readonly BindableProperty PositionSelectedCommandProperty = BindableProperty.Create(nameof(PositionSelectedCommand), typeof(ICommand), typeof(CarouselViewControl));
@@ -32,9 +32,21 @@ namespace CarouselView.FormsPlugin.Abstractions
         public bool ShowIndicators { get => (bool)GetValue(ShowIndicatorsProperty); set => SetValue(ShowIndicatorsProperty, value); }
         public bool IsSwipeEnabled { get => (bool)GetValue(IsSwipeEnabledProperty); set => SetValue(IsSwipeEnabledProperty, value); }
 
-        protected override void OnBindingContextChanged()
+        // Every item stays a child of the carousel, so each one keeps its BindingContext.
+        private readonly Grid items = new Grid();
+
+        public CarouselViewControl()
         {
-            base.OnBindingContextChanged();
+            Content = items;
+        }
+
+        private void ShowItems()
+        {
+            items.Children.Clear();
+            foreach (var item in ItemsSource?.OfType<View>() ?? Enumerable.Empty<View>())
+            {
+                items.Children.Add(item);
+            }
             ShowPosition();
         }
 
@@ -46,14 +58,10 @@ namespace CarouselView.FormsPlugin.Abstractions
 
         private void ShowPosition()
         {
-            var items = ItemsSource?.OfType<View>().ToList();
-            if (items == null)
-                return;
-            foreach (var item in items)
+            for (int i = 0; i < items.Children.Count; i++)
             {
-                SetInheritedBindingContext(item, BindingContext);
+                items.Children[i].IsVisible = i == Position;
             }
-            Content = Position >= 0 && Position < items.Count ? items[Position] : null;
         }
     }
 }

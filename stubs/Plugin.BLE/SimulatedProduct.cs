@@ -288,8 +288,9 @@ namespace Plugin.BLE
                         Notify(Error);
                         break;
                     }
-                    Notify(Ok, "!WPS start");
-                    Task.Delay(11000).ContinueWith(_ =>
+                    // Wi-Fi leaves its network for the WPS exchange, which ends 15 s later.
+                    Notify(Ok, "!WAN disconnected", "!WPS start");
+                    Task.Delay(15000).ContinueWith(_ =>
                     {
                         Ssid = AccessPoints[0][0];
                         Wan.Ip = Wan.Static ? Wan.Ip : "192.168.1.24";
@@ -413,7 +414,10 @@ namespace Plugin.BLE
             }
             var ap = AccessPoints.FirstOrDefault(a => a[0] == args[0]);
             bool joined = ap != null && ap[2] == args[1] && (ap[2] == "OPEN" || (args.Length > 2 && args[2] == ap[3]));
-            Notify("*AOK");
+            // Wi-Fi leaves its network before it joins the one asked for.
+            Ssid = "";
+            Wan.Ip = "0.0.0.0";
+            Notify("*AOK", "!WAN disconnected");
             if (joined)
             {
                 Ssid = ap[0];

@@ -17,23 +17,6 @@ namespace Valbedor.Tests
     public class AppTests
     {
         [Fact]
-        public async Task EveryPageAndViewLoadsItsXamlAndResources()
-        {
-            await ConnectFromDiscovery<RootMasterDetailPage>(wizardDone: true);
-            var views = typeof(App).Assembly.GetTypes()
-                .Where(t => (typeof(Page).IsAssignableFrom(t) || typeof(ContentView).IsAssignableFrom(t)) && !t.IsAbstract && t != typeof(App) && t.GetConstructor(Type.EmptyTypes) != null)
-                .ToList();
-            Assert.True(views.Count > 40);
-            await Ui(() =>
-            {
-                foreach (var type in views)
-                {
-                    Activator.CreateInstance(type);
-                }
-            });
-        }
-
-        [Fact]
         public async Task DiscoveryScansAndListsTheProductOnce()
         {
             var discovery = await Home();

@@ -90,15 +90,36 @@ namespace Valbedor.Tests
             return Product;
         }
 
+        /// <summary>
+        /// The first element below root, in the order the page holds them, that is a T and matches.
+        /// </summary>
+        public static T Find<T>(Element root, Func<T, bool> match = null) where T : Element
+        {
+            foreach (Element child in ((IElementController)root).LogicalChildren)
+            {
+                if (child is T found && (match == null || match(found)))
+                    return found;
+                var below = Find(child, match);
+                if (below != null)
+                    return below;
+            }
+            return null;
+        }
+
         public static Task Ui(Action action) => PlatformServices.UiThread.Invoke(() => { action(); return Task.CompletedTask; });
 
         public static Task Ui(Func<Task> action) => PlatformServices.UiThread.Invoke(action);
 
+        /// <summary>
+        /// Waits until the condition holds, looking at the app from its UI thread as the screen does.
+        /// </summary>
         public static async Task Until(Func<bool> condition, int seconds = 5)
         {
-            for (var end = DateTime.Now.AddSeconds(seconds); !condition(); await Task.Delay(20))
+            var end = DateTime.Now.AddSeconds(seconds);
+            for (bool met = false; !met; await Task.Delay(20))
             {
-                Assert.True(DateTime.Now < end, "timed out");
+                await Ui(() => met = condition());
+                Assert.True(met || DateTime.Now < end, "timed out");
             }
         }
     }

@@ -183,8 +183,8 @@ namespace Valbedor.Tests
             Assert.Equal("start", NetworkModel.Instance.WPSState);
             Assert.True(DeviceStatusModel.Instance.IsBooting);
             Assert.Equal(0.44, ControlModel.Instance.VolumeProgress, 3);
-            product.Notify("!RDY");
-            await Until(() => !DeviceStatusModel.Instance.IsBooting);
+            product.Notify("!RDY", "!WPS end");
+            await Until(() => !DeviceStatusModel.Instance.IsBooting && NetworkModel.Instance.WPSState == "end");
         }
 
         [Fact]

@@ -1,0 +1,173 @@
+using System.Linq;
+using System.Threading.Tasks;
+using CarouselView.FormsPlugin.Abstractions;
+using Valbedor.BLE;
+using Xamarin.Forms;
+using Xunit;
+using static Valbedor.Tests.Phone;
+
+namespace Valbedor.Tests
+{
+    /// <summary>
+    /// The first-time setup, from the wizard the app opens for a product not yet set up.
+    /// </summary>
+    public class WizardTests
+    {
+        private static async Task<(Wizard page, WizardViewModel vm, CarouselViewControl carousel)> OpenWizard()
+        {
+            var wizard = await ConnectFromDiscovery<Wizard>(wizardDone: false);
+            var vm = (WizardViewModel)wizard.BindingContext;
+            return (wizard, vm, wizard.FindByName<CarouselViewControl>("carouselWizard"));
+        }
+
+        private static View Shown(CarouselViewControl carousel) => ((Grid)carousel.Content).Children.Single(v => v.IsVisible);
+
+        private static async Task<T> ShowStep<T>(WizardViewModel vm, CarouselViewControl carousel) where T : View
+        {
+            while (!(Shown(carousel) is T))
+            {
+                int position = vm.Wizard_Position;
+                await Ui(() => vm.Wizard_NextCommand.Execute(null));
+                await Until(() => vm.Wizard_Position == position + 1);
+            }
+            return (T)Shown(carousel);
+        }
+
+        [Fact]
+        public async Task NextAndBackMoveThroughTheStepsAndExitReturnsToDiscovery()
+        {
+            var (_, vm, carousel) = await OpenWizard();
+            Assert.IsType<WizardMain>(Shown(carousel));
+            await ShowStep<WizardConnections>(vm, carousel);
+            Assert.True(vm.ShowBack);
+            await Ui(() => vm.Wizard_BackCommand.Execute(null));
+            await Until(() => Shown(carousel) is WizardMain && !vm.ShowBack);
+            await ShowStep<WizardComplete>(vm, carousel);
+            Assert.All(((System.Collections.IEnumerable)carousel.ItemsSource).Cast<View>(), v => Assert.Same(vm, v.BindingContext));
+
+            await Ui(() => vm.Wizard_ExitCommand.Execute(null));
+            await Until(() => Top is Discovery);
+            Assert.Equal(BleConnectState.Disconnected, Base.ConnectState);
+        }
+
+        [Fact]
+        public async Task DeviceNameIsStoredAndAnEmptyNameIsRefused()
+        {
+            var (_, vm, carousel) = await OpenWizard();
+            var step = await ShowStep<WizardDeviceName>(vm, carousel);
+            var entry = Find<Entry>(step);
+            await Until(() => entry.Text == "Valbedor");
+
+            await Ui(() => { entry.Text = ""; ((IEntryController)entry).SendCompleted(); });
+            await Task.Delay(300);
+            Assert.DoesNotContain(Product.Received, l => l.StartsWith("#CGV devicename"));
+
+            await Ui(() => { entry.Text = "Kitchen"; ((IEntryController)entry).SendCompleted(); });
+            await Until(() => Product.Config["devicename"] == "Kitchen");
+            await ConfigurationModel.Instance.Config_GetDeviceName();
+            Assert.Equal("Kitchen", ConfigurationModel.Instance.DeviceNameTitle);
+        }
+
+        [Fact]
+        public async Task OutputStepStoresMhr()
+        {
+            var (_, vm, carousel) = await OpenWizard();
+            var step = await ShowStep<WizardOutput>(vm, carousel);
+            await Ui(() => Find<Switch>(step).IsToggled = true);
+            await Until(() => Product.Config["mhr"] == "on");
+            await Ui(() => Find<Switch>(step).IsToggled = false);
+            await Until(() => Product.Config["mhr"] == "off");
+        }
+
+        [Fact]
+        public async Task EthernetStepWaitsForTheCableAndAnAddress()
+        {
+            Product.Lan.Ip = "0.0.0.0";
+            var (_, vm, carousel) = await OpenWizard();
+            Product.Lan.Ip = "0.0.0.0";
+            await NetworkModel.Instance.Query_LAN();
+            var step = await ShowStep<WizardNetworkType>(vm, carousel);
+            await Ui(() => vm.EthernetConnectionCommand.Execute(null));
+            await Until(() => vm.Show_EthernetConnection && vm.ShowCancel);
+            Assert.Equal("0", vm.NetworkStatus);
+            Assert.False(vm.ShowNext);
+
+            // The cable goes in: the product reports the link, then gets its address.
+            Product.Notify("!LAN connected");
+            await Until(() => vm.NetworkStatus == "1");
+            Product.Lan.Ip = "192.168.1.23";
+            await Until(() => vm.NetworkStatus == "2" && vm.ShowNext, 15);
+            Assert.Equal("192.168.1.23", NetworkModel.Instance.LAN_ipaddr);
+        }
+
+        [Fact]
+        public async Task WpsJoinsTheNetworkAndThePageClosesWhenTheProductIsReady()
+        {
+            var (_, vm, carousel) = await OpenWizard();
+            await ShowStep<WizardNetworkType>(vm, carousel);
+            await Ui(() => vm.WiFiConnectionMethodCommand.Execute(null));
+            await Ui(() => vm.EnableWPSCommand.Execute(null));
+            await Until(() => Top is WPSEnabled);
+            var wps = (WPSEnabledViewModel)Top.BindingContext;
+            await Ui(() => wps.EnableWPSCommand.Execute(null));
+            await Until(() => wps.WpsState == "1");
+            await Until(() => wps.WpsState == "2", 25);
+            Assert.Equal(1f, wps.WpsProgress);
+            await Until(() => Top is Wizard);
+            await Until(() => vm.NetworkStatus == "2" && vm.ShowNext, 15);
+            Assert.Equal("HomeNet", NetworkModel.Instance.WAN_ssid);
+        }
+
+        [Fact]
+        public async Task AccessPointListJoinsASecuredNetworkWithItsPassword()
+        {
+            var (_, vm, carousel) = await OpenWizard();
+            await ShowStep<WizardNetworkType>(vm, carousel);
+            await Ui(() => vm.WiFiConnectionMethodCommand.Execute(null));
+            await Ui(() => vm.ScanWiFiCommand.Execute(null));
+            await Until(() => Top is WiFiAccessPoint);
+            var list = (WiFiAccessPointViewModel)Top.BindingContext;
+            await Until(() => list.AccessPointList.Count == 4);
+            await Ui(() => list.SelectedAccessPoint = list.AccessPointList.First(a => a.Ssid == "Upstairs"));
+            Assert.True(list.ShowAccessPointConnect);
+            list.AccessPointModel.Passphrase = "battery staple";
+            await Ui(() => list.ConnectWiFiCommand.Execute(null));
+            await Until(() => Top is Wizard);
+            await Until(() => vm.NetworkStatus == "2" && vm.ShowNext, 15);
+            Assert.Equal("Upstairs", NetworkModel.Instance.WAN_ssid);
+            Assert.Contains("#APC \"Upstairs\" WPA/WPA2 \"battery staple\"", Product.Received);
+        }
+
+        [Fact]
+        public async Task FinishingMarksSetupDoneAndOpensTheMainPage()
+        {
+            var (wizard, vm, carousel) = await OpenWizard();
+            await ShowStep<WizardComplete>(vm, carousel);
+            await Ui(() => vm.Wizard_SetupCompleteCommand.Execute(null));
+            await Until(() => Top is RootMasterDetailPage, 10);
+            Assert.Equal("on", Product.Config["wizard"]);
+            Assert.DoesNotContain(wizard, Navigation.Navigation.NavigationStack);
+            Assert.IsType<Discovery>(Navigation.Navigation.NavigationStack[0]);
+
+            // The next connection goes straight to the main page.
+            await Ui(() => Base.BleDisconnectDevice());
+            await Until(() => Top is Discovery);
+            var discovery = (DiscoveryViewModel)Top.BindingContext;
+            await Ui(() => discovery.SearchDevice.Execute(null));
+            await Until(() => discovery.DeviceList.Count == 1);
+            await Ui(() => discovery.ConnectSelectedCommand.Execute(discovery.DeviceList[0]));
+            await Until(() => Top is RootMasterDetailPage, 15);
+        }
+
+        [Fact]
+        public async Task LinkDroppingDuringTheWizardReturnsToDiscovery()
+        {
+            await OpenWizard();
+            Radio.SetState(Plugin.BLE.Abstractions.BluetoothState.Off);
+            await Until(() => Top is EnableBLE);
+            Assert.IsType<Discovery>(Navigation.CurrentPage);
+            Radio.SetState(Plugin.BLE.Abstractions.BluetoothState.On);
+            await Until(() => Top is Discovery);
+        }
+    }
+}
