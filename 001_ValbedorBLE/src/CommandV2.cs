@@ -63,7 +63,7 @@ namespace Valbedor.BLE
                     }
 
 
-                } while (!input.StartsWith("*CGV"));
+                } while (!(input ?? "").StartsWith("*CGV"));
                 return input;
             });
 
@@ -123,7 +123,7 @@ namespace Valbedor.BLE
                     }
 
 
-                } while (!input.StartsWith(queryItem));
+                } while (!(input ?? "").StartsWith(queryItem));
                 return input;
             });
 
@@ -164,7 +164,7 @@ namespace Valbedor.BLE
                     }
 
 
-                } while (!input.EndsWith("*DAS"));
+                } while (!(input ?? "").EndsWith("*DAS"));
                 return input;
 
             });
@@ -209,7 +209,7 @@ namespace Valbedor.BLE
                     }
                     else
                     {
-                        if (Parser.response.StartsWith("*ERR")) //Device Error
+                        if (Parser.response?.StartsWith("*ERR") == true) //Device Error
                         {
                             return false;
                         }

@@ -79,10 +79,17 @@ namespace Valbedor.Host
 
         public Color GetNamedColor(string name) => Color.Default;
 
+        /// <summary>Every address the app asked the phone to open, oldest first.</summary>
+        public static List<Uri> OpenedUris { get; } = new List<Uri>();
+
         /// <summary>
-        /// The phone's browser: the host prints the address it was asked to open.
+        /// The phone's browser or store: the host prints the address it was asked to open.
         /// </summary>
-        public void OpenUriAction(Uri uri) => Console.WriteLine("Open URI: " + uri);
+        public void OpenUriAction(Uri uri)
+        {
+            OpenedUris.Add(uri);
+            Console.WriteLine("Open URI: " + uri);
+        }
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
 

@@ -44,6 +44,8 @@ namespace Plugin.BLE
         /// <summary>Firmware the update server offers, or null when the product's is the latest.</summary>
         public string MainUpdate { get; set; }
         public string NetUpdate { get; set; }
+        /// <summary>How installing firmware ends: "ok", or "timeout" when the download stalls.</summary>
+        public string UpdateResult { get; set; } = "ok";
         /// <summary>Every command line the product was sent, oldest first.</summary>
         public List<string> Received { get; } = new List<string>();
 
@@ -278,9 +280,8 @@ namespace Plugin.BLE
                     JoinWiFi(args);
                     break;
                 case "#APF":
-                    Ssid = "";
-                    Wan.Ip = "0.0.0.0";
-                    Notify(Ok, "!WAN disconnected");
+                    Notify(Ok);
+                    LeaveWiFi();
                     break;
                 case "#WPS":
                     if (Config["wifi"] != "on")
@@ -289,7 +290,9 @@ namespace Plugin.BLE
                         break;
                     }
                     // Wi-Fi leaves its network for the WPS exchange, which ends 15 s later.
-                    Notify(Ok, "!WAN disconnected", "!WPS start");
+                    Notify(Ok);
+                    LeaveWiFi();
+                    Notify("!WPS start");
                     Task.Delay(15000).ContinueWith(_ =>
                     {
                         Ssid = AccessPoints[0][0];
@@ -314,7 +317,7 @@ namespace Plugin.BLE
                     {
                         n.Ip = args[1]; n.Mask = args[2]; n.Gateway = args[3]; n.Dns1 = args[4]; n.Dns2 = args[5];
                     }
-                    Notify(Ok, (tag == "#LIP" ? "!LAN" : "!WAN") + (n.Ip == "0.0.0.0" ? " disconnected" : " connected"));
+                    Notify(Ok);
                     break;
                 case "?BPL":
                     Notify(new[] { "*DAF" }.Concat(Paired.Select(p => $"{Quote(p[0])} {Quote(p[1])} {p[2]}")).Concat(new[] { "*DAS" }).ToArray());
@@ -402,6 +405,18 @@ namespace Plugin.BLE
         }
 
         /// <summary>
+        /// Wi-Fi leaves the network it is on, if any, and says so.
+        /// </summary>
+        private void LeaveWiFi()
+        {
+            if (Ssid == "")
+                return;
+            Ssid = "";
+            Wan.Ip = Wan.Static ? Wan.Ip : "0.0.0.0";
+            Notify("!WAN disconnected");
+        }
+
+        /// <summary>
         /// #APC "ssid" security "passphrase": joins a network in reach when the security and
         /// passphrase match, and reports the outcome by !WAN.
         /// </summary>
@@ -414,10 +429,8 @@ namespace Plugin.BLE
             }
             var ap = AccessPoints.FirstOrDefault(a => a[0] == args[0]);
             bool joined = ap != null && ap[2] == args[1] && (ap[2] == "OPEN" || (args.Length > 2 && args[2] == ap[3]));
-            // Wi-Fi leaves its network before it joins the one asked for.
-            Ssid = "";
-            Wan.Ip = "0.0.0.0";
-            Notify("*AOK", "!WAN disconnected");
+            Notify("*AOK");
+            LeaveWiFi();
             if (joined)
             {
                 Ssid = ap[0];
@@ -425,7 +438,8 @@ namespace Plugin.BLE
                 Wan.Mask = "255.255.255.0";
                 Wan.Gateway = Wan.Dns1 = "192.168.1.1";
             }
-            NotifyLater(300, joined ? "!WAN connected" : "!WAN failed");
+            // Joining and getting an address take the product a couple of seconds.
+            NotifyLater(2000, joined ? "!WAN connected" : "!WAN failed");
         }
 
         /// <summary>
@@ -452,6 +466,11 @@ namespace Plugin.BLE
                     {
                         await Task.Delay(200);
                         Notify($"!FUP {p[0]} {percent}");
+                    }
+                    if (UpdateResult != "ok")
+                    {
+                        Notify($"!FUE {p[0]} {UpdateResult}");
+                        return;
                     }
                     if (p[0] == "main") { MainVersion = p[1]; MainUpdate = null; }
                     else { NetVersion = p[1]; NetUpdate = null; }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Plugin.BLE;
@@ -31,7 +32,8 @@ namespace Valbedor.Tests
             {
                 await Program.Start();
             }
-            PhoneServices.AnswerAlert = alert => alert.Accept != null;
+            // The user accepts what they are asked, but leaves a reboot for later.
+            PhoneServices.AnswerAlert = alert => alert.Accept != null && alert.Title != "Reboot Required";
             PhoneServices.AnswerActionSheet = sheet => sheet.Cancel;
             if (Radio.State != BluetoothState.On)
             {
@@ -39,11 +41,17 @@ namespace Valbedor.Tests
             }
             if (Base.ConnectState == BleConnectState.Connected)
             {
+                // What the last tap started (a page coming back and fetching) finishes first.
+                await Task.Delay(1000);
+                await Until(() => !CommandV2.IsGetting, 60);
                 await Base.BleDisconnectDevice();
             }
             Product.FactoryReset();
             Product.InRange = Product.Connectable = Product.Answering = true;
             Product.MainUpdate = Product.NetUpdate = null;
+            Product.UpdateResult = "ok";
+            // As in a newly started app, no network notification has come yet.
+            NetworkModel.Instance.LANState = NetworkModel.Instance.WANState = NetworkModel.Instance.WPSState = null;
             await Ui(async () =>
             {
                 while (Navigation.Navigation.ModalStack.Count > 0)
@@ -51,6 +59,10 @@ namespace Valbedor.Tests
                 await Navigation.PopToRootAsync(false);
             });
             await Until(() => Top is Discovery);
+            // Pages left behind are let go, so their bindings no longer follow the models.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
             var discovery = (Discovery)Top;
             var vm = (DiscoveryViewModel)discovery.BindingContext;
             if (!vm.IsScanning)
@@ -63,10 +75,11 @@ namespace Valbedor.Tests
         /// <summary>
         /// Taps the product in Discovery's list, as the user does, and waits for the page it leads to.
         /// </summary>
-        public static async Task<T> ConnectFromDiscovery<T>(bool wizardDone) where T : Page
+        public static async Task<T> ConnectFromDiscovery<T>(bool wizardDone, Action setUp = null) where T : Page
         {
             var discovery = await Home();
             Product.Config["wizard"] = wizardDone ? "on" : "off";
+            setUp?.Invoke();
             var vm = (DiscoveryViewModel)discovery.BindingContext;
             await Until(() => vm.DeviceList.Count == 1);
             await Ui(() => vm.ConnectSelectedCommand.Execute(vm.DeviceList[0]));
@@ -91,20 +104,22 @@ namespace Valbedor.Tests
         }
 
         /// <summary>
-        /// The first element below root, in the order the page holds them, that is a T and matches.
+        /// The elements below root that are T, in the order the page holds them.
         /// </summary>
-        public static T Find<T>(Element root, Func<T, bool> match = null) where T : Element
+        public static List<T> FindAll<T>(Element root) where T : Element
         {
+            var found = new List<T>();
             foreach (Element child in ((IElementController)root).LogicalChildren)
             {
-                if (child is T found && (match == null || match(found)))
-                    return found;
-                var below = Find(child, match);
-                if (below != null)
-                    return below;
+                if (child is T element)
+                    found.Add(element);
+                found.AddRange(FindAll<T>(child));
             }
-            return null;
+            return found;
         }
+
+        public static T Find<T>(Element root, Func<T, bool> match = null) where T : Element =>
+            FindAll<T>(root).FirstOrDefault(e => match == null || match(e));
 
         public static Task Ui(Action action) => PlatformServices.UiThread.Invoke(() => { action(); return Task.CompletedTask; });
 

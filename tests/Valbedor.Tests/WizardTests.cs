@@ -15,8 +15,11 @@ namespace Valbedor.Tests
     {
         private static async Task<(Wizard page, WizardViewModel vm, CarouselViewControl carousel)> OpenWizard()
         {
-            var wizard = await ConnectFromDiscovery<Wizard>(wizardDone: false);
+            int sent = 0;
+            var wizard = await ConnectFromDiscovery<Wizard>(wizardDone: false, () => sent = Product.Received.Count);
             var vm = (WizardViewModel)wizard.BindingContext;
+            // The wizard reads the name, output and network first.
+            await Until(() => Product.Received.Skip(sent).Contains("?SSI"));
             return (wizard, vm, wizard.FindByName<CarouselViewControl>("carouselWizard"));
         }
 

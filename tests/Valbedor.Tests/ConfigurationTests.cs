@@ -1,0 +1,223 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Valbedor.BLE;
+using Valbedor.Host;
+using Xamarin.Forms;
+using Xunit;
+using static Valbedor.Tests.Phone;
+
+namespace Valbedor.Tests
+{
+    /// <summary>
+    /// The Configuration page's jobs, from the main page's menu, against the simulated product.
+    /// </summary>
+    public class ConfigurationTests
+    {
+        private static async Task<(Configuration page, ConfigurationViewModel vm)> OpenConfiguration(System.Action setUp = null)
+        {
+            var root = await ConnectFromDiscovery<RootMasterDetailPage>(wizardDone: true, setUp);
+            await Until(() => GlobalResources.Current.IsFetched_Control, 15);
+            await Ui(() => Find<Button>(root.Flyout, b => b.Text == "CONFIGURATION").Command.Execute(null));
+            await Until(() => root.Detail is Configuration && GlobalResources.Current.IsFetched_Confuguration, 20);
+            return ((Configuration)root.Detail, (ConfigurationViewModel)root.Detail.BindingContext);
+        }
+
+        private static async Task Toast(string title, string message)
+        {
+            await Until(() => GlobalResources.Current.ToastNotification_IsVisible
+                && GlobalResources.Current.ToastNotification_Title == title
+                && GlobalResources.Current.ToastNotification_Message == message, 10);
+        }
+
+        [Fact]
+        public async Task FetchFillsIdentificationFromTheProduct()
+        {
+            var (page, vm) = await OpenConfiguration(() =>
+            {
+                Product.Ssid = "HomeNet";
+                Product.Wan.Ip = "192.168.1.24";
+            });
+            Assert.Equal(("VB1000457", "1.4.2", "3.0.5", "2.1"), (vm.InformationModel.Serial, vm.InformationModel.Version, vm.InformationModel.Version_Net, vm.InformationModel.Version_BT));
+            Assert.Equal(("192.168.1.23", "00:1B:2C:00:04:57"), (vm.NetworkModel.LAN_ipaddr, vm.NetworkModel.LAN_mac));
+            Assert.Equal(("192.168.1.24", "HomeNet"), (vm.NetworkModel.WAN_ipaddr, vm.NetworkModel.WAN_ssid));
+            Assert.Equal("Valbedor", vm.ConfigurationModel.DeviceNameTitle);
+            Assert.Equal(7, FindAll<AccordionSectionView>(page).Count);
+        }
+
+        [Fact]
+        public async Task RenamingStoresTheNameAndShowsStoreSuccessful()
+        {
+            var (page, _) = await OpenConfiguration();
+            var entry = Find<Entry>(Find<IdentificationPanel>(page));
+            await Ui(() => { entry.Text = "Kitchen"; ((IEntryController)entry).SendCompleted(); });
+            await Until(() => GlobalResources.Current.ToastNotification_IsVisible && GlobalResources.Current.ToastNotification_Title == "Store Successful.", 10);
+            Assert.Equal("Kitchen", Product.Config["devicename"]);
+            Assert.Equal("Kitchen", ConfigurationModel.Instance.DeviceNameTitle);
+        }
+
+        [Fact]
+        public async Task PairedDevicesAreConnectedDisconnectedAndForgotten()
+        {
+            var (_, vm) = await OpenConfiguration();
+            await Ui(() => vm.BluetoothPairedDevicesCommand.Execute(null));
+            await Until(() => Top is BluetoothPairedDevices);
+            var bt = (BluetoothViewModel)Top.BindingContext;
+            await Until(() => bt.BluetoothPairedDevices.Count == 2);
+            var tablet = bt.BluetoothPairedDevices.Single(d => d.FriendlyName == "Tablet");
+
+            await Ui(() => bt.ConnectToPairedCommand.Execute(tablet));
+            await Until(() => tablet.IsConnected && !bt.BluetoothPairedDevices[0].IsConnected && !tablet.IsBusy);
+            Assert.Equal("1", Product.Paired[1][2]);
+
+            await Ui(() => bt.ShowPairedDeviceOptionsCommand.Execute(tablet));
+            await Ui(() => bt.DisconnectPairedDeviceCommand.Execute(null));
+            await Until(() => !tablet.IsConnected && !tablet.IsBusy);
+
+            await Ui(() => bt.ShowPairedDeviceOptionsCommand.Execute(tablet));
+            await Ui(() => bt.ForgetPairedDeviceCommand.Execute(null));
+            await Until(() => bt.BluetoothPairedDevices.Count == 1, 10);
+
+            await Ui(() => bt.ForgetAllPairedCommand.Execute(null));
+            await Until(() => bt.NothingPaired, 10);
+            Assert.Empty(Product.Paired);
+            await Ui(() => bt.ExitCommand.Execute(null));
+            await Until(() => Top is RootMasterDetailPage);
+        }
+
+        [Fact]
+        public async Task VolumeSettingsStoreWhatIsPicked()
+        {
+            var (page, _) = await OpenConfiguration();
+            var panel = Find<VolumePanel>(page);
+            var pickers = FindAll<Picker>(panel);
+            var btControl = Find<Switch>(panel);
+
+            await Ui(() => pickers[0].SelectedIndex = 13);
+            await Until(() => Product.Config["volstart"] == "40");
+            await Ui(() => btControl.IsToggled = true);
+            await Until(() => Product.Config["btvolctrl"] == "on");
+            await Until(() => PhoneServices.Alerts.LastOrDefault() == "Alert: Reboot Required: Disconnect now to apply Bluetooth Volume Control. -> Later");
+            Assert.False(pickers[1].IsEnabled);
+            Assert.True(pickers[2].IsEnabled);
+            await Ui(() => pickers[2].SelectedIndex = 52);
+            await Until(() => Product.Config["volmax"] == "80");
+            Assert.Equal(BleConnectState.Connected, Base.ConnectState);
+        }
+
+        [Fact]
+        public async Task SourceSlotsAreStoredOrDiscardedOnExit()
+        {
+            var (_, vm) = await OpenConfiguration();
+            await Ui(() => vm.StoreSourceConfigCommand.Execute(null));
+            await Until(() => Top is SourceConfiguration && !((SourceConfigurationViewModel)Top.BindingContext).IsBusy);
+            var sources = (SourceConfigurationViewModel)Top.BindingContext;
+            Assert.Equal("0", sources.ConfiguringSource);
+
+            await Ui(() => sources.SelectedSource = sources.SourceConfigurationModel.SourceItem[3]);
+            var legend = Find<Entry>(Top, e => e.IsVisible && ((View)e.Parent).IsVisible);
+            await Ui(() => legend.Text = "Projector");
+            PhoneServices.AnswerActionSheet = sheet => "Discard Changes and Exit";
+            await Ui(() => sources.ExitCommand.Execute(null));
+            await Until(() => Top is RootMasterDetailPage);
+            Assert.Equal("TV", Product.Sources[3][1]);
+
+            await Until(() => !CommandV2.IsGetting);
+            await Ui(() => vm.StoreSourceConfigCommand.Execute(null));
+            await Until(() => Top is SourceConfiguration && !((SourceConfigurationViewModel)Top.BindingContext).IsBusy);
+            sources = (SourceConfigurationViewModel)Top.BindingContext;
+            await Ui(() => sources.SourceConfigurationModel.SRC_3_Legend = "Projector");
+            PhoneServices.AnswerActionSheet = sheet => "Store Settings and Exit";
+            await Ui(() => sources.ExitCommand.Execute(null));
+            await Until(() => Top is RootMasterDetailPage, 10);
+            Assert.Equal("Projector", Product.Sources[3][1]);
+        }
+
+        [Fact]
+        public async Task OutputSwitchStoresMhr()
+        {
+            var (page, _) = await OpenConfiguration();
+            await Ui(() => Find<Switch>(Find<OutputPanel>(page)).IsToggled = true);
+            await Until(() => Product.Config["mhr"] == "on");
+        }
+
+        [Fact]
+        public async Task WiFiIsEnabledJoinedAndForgotten()
+        {
+            var (page, vm) = await OpenConfiguration();
+            var wifi = Find<Switch>(Find<WiFiPanel>(page));
+            await Ui(() => wifi.IsToggled = false);
+            await Until(() => Product.Config["wifi"] == "off");
+            await Ui(() => wifi.IsToggled = true);
+            await Until(() => Product.Config["wifi"] == "on");
+
+            await Ui(() => vm.ScanWiFiCommand.Execute(null));
+            await Until(() => Top is WiFiAccessPoint);
+            var list = (WiFiAccessPointViewModel)Top.BindingContext;
+            await Until(() => list.AccessPointList.Count == 4);
+            await Ui(() => list.SelectedAccessPoint = list.AccessPointList.First(a => a.Ssid == "Cafe"));
+            await Until(() => Top is RootMasterDetailPage);
+            await Toast("Network", "Wi-Fi Connected");
+            // After the notice the app asks the product for the new address and network.
+            await Until(() => vm.NetworkModel.WAN_ssid == "Cafe" && vm.NetworkModel.WAN_ipaddr == "192.168.1.24" && !GlobalResources.Current.IsBusy, 15);
+
+            int sent = Product.Received.Count;
+            await Ui(() => vm.ForgetAccessPointCommand.Execute(null));
+            await Until(() => Product.Ssid == "" && vm.NetworkModel.WAN_ipaddr == "0.0.0.0");
+            Assert.Contains("Alert: Forget Wi-Fi Network: Select OK to forget the connected Wi-Fi Network. -> OK", PhoneServices.Alerts);
+            await Until(() => Product.Received.Skip(sent).Contains("?SSI"), 10);
+        }
+
+        [Fact]
+        public async Task WiFiStaticAddressIsSetAndAnInvalidOneFlagged()
+        {
+            var (_, vm) = await OpenConfiguration();
+            await Ui(() => vm.WiFiDHCPCommand.Execute(null));
+            await Until(() => Top is StaticIP && !vm.IsBusy);
+            var staticIP = (StaticIP)Top;
+            Assert.False(vm.NetworkModel.IsEthernet);
+
+            await Ui(() => vm.NetworkModel.WAN_dhcp = false);
+            var gateway = staticIP.FindByName<Entry>("Gateway");
+            Assert.True(gateway.IsEnabled);
+            await Ui(() => gateway.Text = "192.168.1.300");
+            Assert.False(staticIP.FindByName<IPAddressValidatorBehaviour>("GatewayValidation").IsValid);
+            Assert.Equal(Color.Red, gateway.TextColor);
+            await Ui(() =>
+            {
+                vm.NetworkModel.WAN_ipaddr = "192.168.1.60";
+                vm.NetworkModel.WAN_netmask = "255.255.255.0";
+                gateway.Text = "192.168.1.1";
+            });
+            Assert.True(staticIP.FindByName<IPAddressValidatorBehaviour>("GatewayValidation").IsValid);
+            await Ui(() => vm.SetDHCPCommand.Execute(null));
+            await Until(() => Top is RootMasterDetailPage);
+            await Until(() => Product.Wan.Static && Product.Wan.Ip == "192.168.1.60" && Product.Wan.Gateway == "192.168.1.1");
+
+            // Leaving without setting puts the DHCP flag back.
+            await Ui(() => vm.WiFiDHCPCommand.Execute(null));
+            await Until(() => Top is StaticIP && !vm.IsBusy);
+            await Ui(() => vm.NetworkModel.WAN_dhcp = true);
+            await Ui(() => vm.ExitDHCPCommand.Execute(null));
+            await Until(() => Top is RootMasterDetailPage);
+            Assert.False(vm.NetworkModel.WAN_dhcp);
+        }
+
+        [Fact]
+        public async Task EthernetStaticAddressIsSet()
+        {
+            var (_, vm) = await OpenConfiguration();
+            await Ui(() => vm.EthernetDHCPCommand.Execute(null));
+            await Until(() => Top is StaticIP && !vm.IsBusy);
+            Assert.True(vm.NetworkModel.IsEthernet);
+            await Ui(() =>
+            {
+                vm.NetworkModel.LAN_dhcp = false;
+                vm.NetworkModel.LAN_ipaddr = "192.168.1.70";
+            });
+            await Ui(() => vm.SetDHCPCommand.Execute(null));
+            await Toast("Store Successful.", "Ethernet DHCP/Static");
+            Assert.True(Product.Lan.Static);
+            Assert.Equal("192.168.1.70", Product.Lan.Ip);
+        }
+    }
+}
