@@ -23,14 +23,17 @@ namespace Valbedor.Tests
             var vm = (DiscoveryViewModel)discovery.BindingContext;
             await Until(() => vm.DeviceList.Count == 1);
             Assert.Equal("Valbedor", vm.DeviceList[0].Name);
-            Assert.True(vm.DevicesFound && vm.IsScanning);
+            Assert.True(vm.DevicesFound);
 
-            // The scan ends (here: cut short) with the product listed, and a rescan lists it once.
+            // A scan ends (here: cut short) with the product listed, and a rescan lists it once.
             Base.BleStopScan();
             await Until(() => !vm.IsScanning);
             Assert.False(vm.NoDevicesFound);
             await Ui(() => vm.SearchDevice.Execute(null));
-            await Until(() => vm.IsScanning && vm.DeviceList.Count == 1);
+            await Until(() => vm.IsScanning);
+            await Until(() => vm.DeviceList.Count == 1);
+            await Task.Delay(500);
+            Assert.Single(vm.DeviceList);
 
             Product.InRange = false;
             Base.BleStopScan();

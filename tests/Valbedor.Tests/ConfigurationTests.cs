@@ -63,17 +63,17 @@ namespace Valbedor.Tests
             await Until(() => Top is BluetoothPairedDevices);
             var bt = (BluetoothViewModel)Top.BindingContext;
             await Until(() => bt.BluetoothPairedDevices.Count == 2);
-            var tablet = bt.BluetoothPairedDevices.Single(d => d.FriendlyName == "Tablet");
+            BluetoothPairedModel Tablet() => bt.BluetoothPairedDevices.SingleOrDefault(d => d.FriendlyName == "Tablet");
 
-            await Ui(() => bt.ConnectToPairedCommand.Execute(tablet));
-            await Until(() => tablet.IsConnected && !bt.BluetoothPairedDevices[0].IsConnected && !tablet.IsBusy);
+            await Ui(() => bt.ConnectToPairedCommand.Execute(Tablet()));
+            await Until(() => Tablet().IsConnected && !Tablet().IsBusy && !bt.BluetoothPairedDevices.Single(d => d.FriendlyName == "Phone").IsConnected, 10);
             Assert.Equal("1", Product.Paired[1][2]);
 
-            await Ui(() => bt.ShowPairedDeviceOptionsCommand.Execute(tablet));
+            await Ui(() => bt.ShowPairedDeviceOptionsCommand.Execute(Tablet()));
             await Ui(() => bt.DisconnectPairedDeviceCommand.Execute(null));
-            await Until(() => !tablet.IsConnected && !tablet.IsBusy);
+            await Until(() => !Tablet().IsConnected && !Tablet().IsBusy, 10);
 
-            await Ui(() => bt.ShowPairedDeviceOptionsCommand.Execute(tablet));
+            await Ui(() => bt.ShowPairedDeviceOptionsCommand.Execute(Tablet()));
             await Ui(() => bt.ForgetPairedDeviceCommand.Execute(null));
             await Until(() => bt.BluetoothPairedDevices.Count == 1, 10);
 

@@ -63,9 +63,11 @@ namespace Valbedor.Tests
             GC.Collect();
             GC.WaitForPendingFinalizers();
             GC.Collect();
+            // Discovery coming back scans by itself; one left idle with nothing found is rescanned.
+            await Task.Delay(500);
             var discovery = (Discovery)Top;
             var vm = (DiscoveryViewModel)discovery.BindingContext;
-            if (!vm.IsScanning)
+            if (!vm.IsScanning && vm.DeviceList.Count == 0)
             {
                 await Ui(() => vm.SearchDevice.Execute(null));
             }
