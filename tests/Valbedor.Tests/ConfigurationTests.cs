@@ -19,6 +19,7 @@ namespace Valbedor.Tests
             await Until(() => GlobalResources.Current.IsFetched_Control, 15);
             await Ui(() => Find<Button>(root.Flyout, b => b.Text == "CONFIGURATION").Command.Execute(null));
             await Until(() => root.Detail is Configuration && GlobalResources.Current.IsFetched_Confuguration, 20);
+            await Quiet();
             return ((Configuration)root.Detail, (ConfigurationViewModel)root.Detail.BindingContext);
         }
 

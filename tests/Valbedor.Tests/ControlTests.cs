@@ -27,6 +27,7 @@ namespace Valbedor.Tests
             var (root, _) = await OpenControl();
             await Ui(() => Find<Button>(root.Flyout, b => b.Text == "ADVANCED").Command.Execute(null));
             await Until(() => root.Detail is Advanced && GlobalResources.Current.IsFetched_Advanced, 20);
+            await Quiet();
             return (AdvancedViewModel)root.Detail.BindingContext;
         }
 
@@ -99,6 +100,7 @@ namespace Valbedor.Tests
             await Ui(() => vm.ShowTopMenuCommand.Execute(null));
             var list = (BluetoothViewModel)Find<BluetoothList>(root.Detail).BindingContext;
             await Until(() => list.BluetoothPairedDevices.Count == 2);
+            await Quiet();
             var phone = list.BluetoothPairedDevices.Single(d => d.IsConnected);
             await Ui(() => list.ConnectToPairedToggleCommand.Execute(phone));
             await Until(() => vm.ControlModel.Source == 11 && vm.ControlModel.Input == "BT");

@@ -86,7 +86,21 @@ namespace Valbedor.Tests
             await Until(() => vm.DeviceList.Count == 1);
             await Ui(() => vm.ConnectSelectedCommand.Execute(vm.DeviceList[0]));
             await Until(() => Top is T, 15);
+            await Quiet();
             return (T)Top;
+        }
+
+        /// <summary>
+        /// Waits until the app has read what it reads on its own, as a user waits for the page to fill:
+        /// the product has been sent nothing for a moment and no fetch holds the link.
+        /// </summary>
+        public static async Task Quiet()
+        {
+            for (int seen = -1; seen != Product.Received.Count; await Task.Delay(700))
+            {
+                seen = Product.Received.Count;
+            }
+            await Until(() => !CommandV2.IsGetting, 30);
         }
 
         /// <summary>
