@@ -134,6 +134,7 @@ namespace Valbedor.Tests
             await Ui(() => list.SelectedAccessPoint = list.AccessPointList.First(a => a.Ssid == "Upstairs"));
             Assert.True(list.ShowAccessPointConnect);
             list.AccessPointModel.Passphrase = "battery staple";
+            await Quiet();
             await Ui(() => list.ConnectWiFiCommand.Execute(null));
             await Until(() => Top is Wizard);
             await Until(() => vm.NetworkStatus == "2" && vm.ShowNext, 15);
