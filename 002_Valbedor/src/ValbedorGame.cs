@@ -853,6 +853,8 @@ namespace Valbedor
                         break;
                     case PlanetSceneTurn.PlayerTurn:
                         CheckPlanetButtons();
+                        if (activeSystem == null)
+                            break;
 
                         // The board may not be zero-based, so the loops use the array's own
                         // bounds.

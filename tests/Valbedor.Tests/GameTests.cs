@@ -232,11 +232,20 @@ namespace Valbedor.Tests
         }
 
         [Fact]
-        public void LosingTheLastSystemEndsInDefeat()
+        public void EndTurnAfterTheLastBattleEndsTheGame()
         {
+            // The last enemy fleet in Sheol is gone, or the last player fleet in Eden, and the
+            // player clicks end turn.
+            ValbedorGame.activeSystem = ValbedorGame.systems[0];
+            ValbedorGame.eFleets.Clear();
+            Click(new Vector2(226, 745));
+            Assert.Equal(ValbedorScene.Victory, ValbedorGame.scene);
+
+            Call("initializeNewGame", 15, 15, 250, 250);
+            ValbedorGame.scene = ValbedorScene.PlanetScene;
             ValbedorGame.activeSystem = ValbedorGame.systems[6];
             ValbedorGame.pFleets.Clear();
-            Call("EndTurn");
+            Click(new Vector2(226, 745));
             Assert.Equal(ValbedorScene.Defeat, ValbedorGame.scene);
         }
     }
