@@ -189,6 +189,7 @@ namespace Valbedor.BLE
                     if (TempDisplayTimeOut == null)
                     {
                         TempDisplayTimeOut = new Timer(TimeSpan.FromSeconds(3), ShowMute);
+                        TempDisplayTimeOut.Start();
                     }
                     else
                     {

@@ -1,8 +1,8 @@
 namespace Valbedor.BLE
 {
     /// <summary>
-    /// Holds six strings fixed when it is built. All fields are private and nothing reads them
-    /// inside this class.
+    /// Holds six strings fixed when it is built. All fields are private; the overview reads them
+    /// through the read-only properties.
     /// </summary>
     public class SourcesModel
     {
@@ -22,5 +22,11 @@ namespace Valbedor.BLE
             ctype = CType;
             address = Address;
         }
+
+        public string Source => source;
+        public string Input => input;
+        public string Legend => legend;
+        public string CType => ctype;
+        public string Address => address;
     }
 }

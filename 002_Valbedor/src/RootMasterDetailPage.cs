@@ -5,7 +5,9 @@ namespace Valbedor
 {
     /// <summary>
     /// The main page once a product is connected: Control in the detail, and a menu that switches
-    /// to Configuration and Advanced. Tapping the menu's title eight times opens Development.
+    /// to Configuration and Advanced, or disconnects. Each detail page is in its own NavigationPage,
+    /// whose bar shows its title view, its toolbar items and the menu button. Tapping the menu's
+    /// title eight times opens Development.
     /// </summary>
     public class RootMasterDetailPage : FlyoutPage
     {
@@ -20,9 +22,15 @@ namespace Valbedor
             AddMenuItem(menu, "CONTROL", () => new Control());
             AddMenuItem(menu, "CONFIGURATION", () => new Configuration());
             AddMenuItem(menu, "ADVANCED", () => new Advanced());
+            menu.Children.Add(new Button
+            {
+                Text = "DISCONNECT",
+                Style = (Style)Application.Current.Resources["buttonLight"],
+                Command = GlobalResources.Current.DisconnectCommand
+            });
 
             Flyout = new ContentPage { Title = "Menu", Content = menu };
-            Detail = new Control();
+            Detail = new NavigationPage(new Control());
         }
 
         void AddMenuItem(StackLayout menu, string text, Func<Page> page)
@@ -33,7 +41,7 @@ namespace Valbedor
                 Style = (Style)Application.Current.Resources["buttonLight"],
                 Command = new Command(() =>
                 {
-                    Detail = page();
+                    Detail = new NavigationPage(page());
                     IsPresented = false;
                 })
             });

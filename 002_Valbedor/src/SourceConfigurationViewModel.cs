@@ -100,8 +100,9 @@ namespace Valbedor
             MessagingCenter.Send(this, "StoreResponse", _storeResult);
         }
 
-        private void ConfigOverview()
+        private async void ConfigOverview()
         {
+            if (!ShowOverview) await SourceConfigurationModel.GetSourceOverview();
             ShowOverview = !ShowOverview;
         }
 

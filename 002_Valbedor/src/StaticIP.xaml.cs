@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
+using Valbedor.BLE;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -15,7 +17,19 @@ namespace Valbedor
         public StaticIP()
         {
             InitializeComponent();
+            foreach (var validator in LANValidators.Concat(WANValidators))
+            {
+                validator.PropertyChanged += (sender, e) => OnPropertyChanged(nameof(CanSet));
+            }
         }
+
+        IPAddressValidatorBehaviour[] LANValidators => new[] { LAN_IPAddressValidation, LAN_SubnetValidation, LAN_GatewayValidation, LAN_DNS1Validation, LAN_DNS2Validation };
+        IPAddressValidatorBehaviour[] WANValidators => new[] { IPAddressValidation, SubnetValidation, GatewayValidation, DNS1Validation, DNS2Validation };
+
+        /// <summary>
+        /// SET is enabled only while every address of the network shown (Ethernet or Wi-Fi) is valid.
+        /// </summary>
+        public bool CanSet => (NetworkModel.Instance.IsEthernet ? LANValidators : WANValidators).All(v => v.IsValid);
         protected override void OnAppearing()
         {
             if (Xamarin.Forms.Device.RuntimePlatform == "iOS")

@@ -252,9 +252,7 @@ namespace Valbedor
                         NetworkStatus = "2";
                         ShowNext = true;
                         ShowCancel = false;
-                        // This sets the backing field, so no PropertyChanged is raised for
-                        // ShowBack here.
-                        showBack = false;
+                        ShowBack = false;
                     }
 
                 }

@@ -55,15 +55,17 @@ namespace Valbedor.Host
 
         /// <summary>
         /// What a phone's renderer does after each navigation: lays out the page now on screen
-        /// (and a main page's detail), and tells the pages that left the screen and those that
-        /// came on it.
+        /// (and a main page's detail, with the page its navigation shows), and tells the pages
+        /// that left the screen and those that came on it.
         /// </summary>
         private static void Shown(string what)
         {
             Console.WriteLine(what);
             var navigation = (NavigationPage)App.MainPage;
             var top = navigation.Navigation.ModalStack.LastOrDefault() ?? navigation.CurrentPage;
-            var now = top is FlyoutPage main ? new[] { top, main.Detail } : new[] { top };
+            var now = top is FlyoutPage main
+                ? new[] { top, main.Detail, (main.Detail as NavigationPage)?.CurrentPage }.Where(p => p != null).ToArray()
+                : new[] { top };
             foreach (var page in visible.Except(now))
             {
                 ((IPageController)page).SendDisappearing();
@@ -78,7 +80,7 @@ namespace Valbedor.Host
                     flyout.PropertyChanged += (s, e) =>
                     {
                         if (e.PropertyName == nameof(FlyoutPage.Detail) && visible.Contains(flyout))
-                            Shown("Shown: " + flyout.Detail.GetType().Name);
+                            Shown("Shown: " + ((flyout.Detail as NavigationPage)?.CurrentPage ?? flyout.Detail).GetType().Name);
                     };
                 }
             }

@@ -25,6 +25,9 @@ namespace Plugin.BLE
         private readonly StringBuilder written = new StringBuilder();
         private Task notifying = Task.CompletedTask;
         private int mtu = 20;
+        private bool restarting;
+        private DateTime restarted;
+        private int links;
 
         public SimulatedProduct()
         {
@@ -141,6 +144,18 @@ namespace Plugin.BLE
                 throw new DeviceConnectionException(Id, Name, "The product did not accept the connection");
             }
             Connected = true;
+            int link = ++links;
+            if (restarting)
+            {
+                // The first link after a factory restore: the product says it is ready once its
+                // restart, 15 s from the restore, is over, if that link still holds.
+                restarting = false;
+                Task.Delay((int)Math.Max(0, (restarted - DateTime.Now).TotalMilliseconds)).ContinueWith(_ =>
+                {
+                    if (links == link && Connected)
+                        Notify("!RDY");
+                });
+            }
         }
 
         internal void Disconnect()
@@ -367,6 +382,8 @@ namespace Plugin.BLE
                 case "#FDR":
                     FactoryReset();
                     Notify(Ok);
+                    restarting = true;
+                    restarted = DateTime.Now.AddSeconds(15);
                     break;
                 default:
                     Notify(Error);

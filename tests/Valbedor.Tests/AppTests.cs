@@ -52,8 +52,18 @@ namespace Valbedor.Tests
             Assert.Contains("?PID", Product.Received);
             Assert.NotNull(wizard.BindingContext as WizardViewModel);
             await ConnectFromDiscovery<RootMasterDetailPage>(wizardDone: true);
-            Assert.IsType<Control>(((RootMasterDetailPage)Top).Detail);
+            Assert.IsType<Control>(DetailPage((RootMasterDetailPage)Top));
             Assert.Equal(BleConnectState.Connected, Base.ConnectState);
+        }
+
+        [Fact]
+        public async Task DisconnectInTheMenuEndsTheLinkAndDiscoveryListsTheProductAgain()
+        {
+            var root = await ConnectFromDiscovery<RootMasterDetailPage>(wizardDone: true);
+            await Ui(() => ((IButtonController)Find<Button>(root.Flyout, b => b.Text == "DISCONNECT")).SendClicked());
+            await Until(() => Top is Discovery && Base.ConnectState == BleConnectState.Disconnected);
+            var vm = (DiscoveryViewModel)Top.BindingContext;
+            await Until(() => vm.DeviceList.Count == 1, 15);
         }
 
         [Fact]

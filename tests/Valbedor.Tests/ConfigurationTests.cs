@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Valbedor.BLE;
@@ -18,9 +19,9 @@ namespace Valbedor.Tests
             var root = await ConnectFromDiscovery<RootMasterDetailPage>(wizardDone: true, setUp);
             await Until(() => GlobalResources.Current.IsFetched_Control, 15);
             await Ui(() => Find<Button>(root.Flyout, b => b.Text == "CONFIGURATION").Command.Execute(null));
-            await Until(() => root.Detail is Configuration && GlobalResources.Current.IsFetched_Confuguration, 20);
+            await Until(() => DetailPage(root) is Configuration && GlobalResources.Current.IsFetched_Confuguration, 20);
             await Quiet();
-            return ((Configuration)root.Detail, (ConfigurationViewModel)root.Detail.BindingContext);
+            return ((Configuration)DetailPage(root), (ConfigurationViewModel)DetailPage(root).BindingContext);
         }
 
         private static async Task Toast(string title, string message)
@@ -134,6 +135,28 @@ namespace Valbedor.Tests
         }
 
         [Fact]
+        public async Task OverviewListsEverySlotAsItIsWhenShown()
+        {
+            var (_, vm) = await OpenConfiguration();
+            await Ui(() => vm.StoreSourceConfigCommand.Execute(null));
+            await Until(() => Top is SourceConfiguration && !((SourceConfigurationViewModel)Top.BindingContext).IsBusy);
+            var sources = (SourceConfigurationViewModel)Top.BindingContext;
+            var overview = Find<Button>(Top, b => b.Text == "OVERVIEW");
+            List<string> Shown() => FindAll<Label>(Find<StackLayout>(Top, l => BindableLayout.GetItemsSource(l) != null && l.IsVisible)).Select(l => l.Text).ToList();
+
+            await Ui(() => ((IButtonController)overview).SendClicked());
+            Assert.Equal(12, Shown().Count);
+            Assert.Equal("TV: TV (OT, NC, 1A)", Shown()[3]);
+            Assert.Equal("Game: Bluetooth (BT, 4C, 1A)", Shown()[11]);
+
+            await Ui(() => ((IButtonController)overview).SendClicked());
+            Assert.False(sources.ShowOverview);
+            await Ui(() => sources.SourceConfigurationModel.SRC_3_Legend = "Projector");
+            await Ui(() => ((IButtonController)overview).SendClicked());
+            Assert.Equal("TV: Projector (OT, NC, 1A)", Shown()[3]);
+        }
+
+        [Fact]
         public async Task OutputSwitchStoresMhr()
         {
             var (page, _) = await OpenConfiguration();
@@ -179,18 +202,22 @@ namespace Valbedor.Tests
 
             await Ui(() => vm.NetworkModel.WAN_dhcp = false);
             var gateway = staticIP.FindByName<Entry>("Gateway");
+            var set = Find<Button>(staticIP, b => b.Text == "SET");
             Assert.True(gateway.IsEnabled);
+            Assert.True(set.IsEnabled);
             await Ui(() => gateway.Text = "192.168.1.300");
-            Assert.False(staticIP.FindByName<IPAddressValidatorBehaviour>("GatewayValidation").IsValid);
             Assert.Equal(Color.Red, gateway.TextColor);
+            Assert.False(set.IsEnabled);
+            await Ui(() => ((IButtonController)set).SendClicked());
+            Assert.DoesNotContain(Product.Received, l => l.StartsWith("#WIP"));
             await Ui(() =>
             {
                 vm.NetworkModel.WAN_ipaddr = "192.168.1.60";
                 vm.NetworkModel.WAN_netmask = "255.255.255.0";
                 gateway.Text = "192.168.1.1";
             });
-            Assert.True(staticIP.FindByName<IPAddressValidatorBehaviour>("GatewayValidation").IsValid);
-            await Ui(() => vm.SetDHCPCommand.Execute(null));
+            Assert.True(set.IsEnabled);
+            await Ui(() => ((IButtonController)set).SendClicked());
             await Until(() => Top is RootMasterDetailPage);
             await Until(() => Product.Wan.Static && Product.Wan.Ip == "192.168.1.60" && Product.Wan.Gateway == "192.168.1.1");
 
@@ -210,12 +237,16 @@ namespace Valbedor.Tests
             await Ui(() => vm.EthernetDHCPCommand.Execute(null));
             await Until(() => Top is StaticIP && !vm.IsBusy);
             Assert.True(vm.NetworkModel.IsEthernet);
+            var set = Find<Button>(Top, b => b.Text == "SET");
             await Ui(() =>
             {
                 vm.NetworkModel.LAN_dhcp = false;
                 vm.NetworkModel.LAN_ipaddr = "192.168.1.70";
+                vm.NetworkModel.LAN_dns1 = "9.9.9";
             });
-            await Ui(() => vm.SetDHCPCommand.Execute(null));
+            Assert.False(set.IsEnabled);
+            await Ui(() => vm.NetworkModel.LAN_dns1 = "9.9.9.9");
+            await Ui(() => ((IButtonController)set).SendClicked());
             await Toast("Store Successful.", "Ethernet DHCP/Static");
             Assert.True(Product.Lan.Static);
             Assert.Equal("192.168.1.70", Product.Lan.Ip);

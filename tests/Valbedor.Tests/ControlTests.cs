@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using CarouselView.FormsPlugin.Abstractions;
 using Valbedor.BLE;
 using Valbedor.Host;
 using Xamarin.Forms;
@@ -19,16 +20,16 @@ namespace Valbedor.Tests
         {
             var root = await ConnectFromDiscovery<RootMasterDetailPage>(wizardDone: true, setUp);
             await Until(() => GlobalResources.Current.IsFetched_Control && !(Top is Connecting), 15);
-            return (root, (ControlViewModel)root.Detail.BindingContext);
+            return (root, (ControlViewModel)DetailPage(root).BindingContext);
         }
 
         private static async Task<AdvancedViewModel> OpenAdvanced()
         {
             var (root, _) = await OpenControl();
             await Ui(() => Find<Button>(root.Flyout, b => b.Text == "ADVANCED").Command.Execute(null));
-            await Until(() => root.Detail is Advanced && GlobalResources.Current.IsFetched_Advanced, 20);
+            await Until(() => DetailPage(root) is Advanced && GlobalResources.Current.IsFetched_Advanced, 20);
             await Quiet();
-            return (AdvancedViewModel)root.Detail.BindingContext;
+            return (AdvancedViewModel)DetailPage(root).BindingContext;
         }
 
         [Fact]
@@ -50,20 +51,24 @@ namespace Valbedor.Tests
         public async Task VolumeMuteStandbyAndDisplayChangeTheProduct()
         {
             var (root, vm) = await OpenControl();
-            var volumeUp = Find<RepeatImageButton>(root.Detail, b => (string)b.CommandParameter == "VP");
-            await Ui(() => ((IButtonController)volumeUp).SendClicked());
+            Task Press(string key) => Ui(() => ((IButtonController)Find<ImageButton>(DetailPage(root), b => (string)b.CommandParameter == key)).SendClicked());
+            await Press("VP");
             await Until(() => vm.ControlModel.Volume == "31");
             Assert.Equal(31, Product.Volume);
 
-            await Ui(() => vm.SendMSRCommand.Execute("MU"));
+            await Press("MU");
             await Until(() => vm.ControlModel.Mute && vm.ControlModel.Volume == "Mute");
-            await Ui(() => vm.SendMSRCommand.Execute("MU"));
-            await Until(() => !vm.ControlModel.Mute && vm.ControlModel.Volume == "31");
+            // A volume change while muted shows the level for 3 s, then "Mute" again.
+            await Press("VP");
+            await Until(() => vm.ControlModel.Volume == "Mute 32");
+            await Until(() => vm.ControlModel.Volume == "Mute");
+            await Press("MU");
+            await Until(() => !vm.ControlModel.Mute && vm.ControlModel.Volume == "32");
 
             await Ui(() => vm.SendMSRCommand.Execute("SB"));
             await Until(() => vm.ControlModel.Standby && vm.ControlModel.Volume == ".");
             await Ui(() => vm.SendMSRCommand.Execute("SB"));
-            await Until(() => !vm.ControlModel.Standby && vm.ControlModel.Volume == "31");
+            await Until(() => !vm.ControlModel.Standby && vm.ControlModel.Volume == "32");
 
             await Ui(() => vm.SendMSRCommand.Execute("DI"));
             await Until(() => Product.Received.Contains("#MSR DI"));
@@ -97,8 +102,10 @@ namespace Valbedor.Tests
         public async Task TopMenuListsPairedDevicesAndTheConnectedOneSwitchesTheInputToBluetooth()
         {
             var (root, vm) = await OpenControl();
-            await Ui(() => vm.ShowTopMenuCommand.Execute(null));
-            var list = (BluetoothViewModel)Find<BluetoothList>(root.Detail).BindingContext;
+            // The ⋮ on the detail's bar.
+            await Ui(() => ((IMenuItemController)DetailPage(root).ToolbarItems.Single()).Activate());
+            Assert.True(vm.TopMenu_IsVisible);
+            var list = (BluetoothViewModel)Find<BluetoothList>(DetailPage(root)).BindingContext;
             await Until(() => list.BluetoothPairedDevices.Count == 2);
             await Quiet();
             var phone = list.BluetoothPairedDevices.Single(d => d.IsConnected);
@@ -187,7 +194,7 @@ namespace Valbedor.Tests
         public async Task CommsAddressesAndAutoUpdateAreStoredAndReadBack()
         {
             var advanced = await OpenAdvanced();
-            var page = Top is RootMasterDetailPage root ? root.Detail : null;
+            var page = Top is RootMasterDetailPage root ? DetailPage(root) : null;
             var pickers = FindAll<Picker>(Find<CommsPanel>(page));
             await Ui(() => pickers[0].SelectedIndex = 2);
             await Until(() => Product.Config["systemaddr"] == "3A");
@@ -201,7 +208,7 @@ namespace Valbedor.Tests
         }
 
         [Fact]
-        public async Task FactoryRestoreResetsTheProductAndReturnsToDiscovery()
+        public async Task FactoryRestoreResetsTheProductAndControlIsUsableAfterTheSetup()
         {
             var advanced = await OpenAdvanced();
             Product.Config["devicename"] = "Kitchen";
@@ -209,6 +216,21 @@ namespace Valbedor.Tests
             await Until(() => Top is Discovery && Base.ConnectState == BleConnectState.Disconnected);
             Assert.Contains("Alert: Factory Restore: Select Continue to restore your device to it's default configuration. -> Continue", PhoneServices.Alerts);
             Assert.Equal(("Valbedor", "off"), (Product.Config["devicename"], Product.Config["wizard"]));
+
+            // The restarted product is set up again: once it is ready, Control is not covered by the
+            // booting layer.
+            var discovery = (DiscoveryViewModel)Top.BindingContext;
+            await Until(() => discovery.DeviceList.Count == 1, 15);
+            await Ui(() => discovery.ConnectSelectedCommand.Execute(discovery.DeviceList[0]));
+            await Until(() => Top is Wizard, 15);
+            await Quiet();
+            var wizard = (WizardViewModel)Top.BindingContext;
+            await WizardTests.ShowStep<WizardComplete>(wizard, Top.FindByName<CarouselViewControl>("carouselWizard"));
+            await Ui(() => wizard.Wizard_SetupCompleteCommand.Execute(null));
+            await Until(() => Top is RootMasterDetailPage, 10);
+            await Until(() => GlobalResources.Current.IsFetched_Control, 15);
+            var booting = Find<DimLayer>(DetailPage((RootMasterDetailPage)Top), d => d.Title == "Rebooting Device");
+            await Until(() => !booting.IsVisible, 20);
         }
 
         [Fact]

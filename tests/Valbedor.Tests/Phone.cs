@@ -120,6 +120,11 @@ namespace Valbedor.Tests
         }
 
         /// <summary>
+        /// The page shown in the main page's detail, inside the detail's navigation.
+        /// </summary>
+        public static Page DetailPage(RootMasterDetailPage root) => ((NavigationPage)root.Detail).CurrentPage;
+
+        /// <summary>
         /// The elements below root that are T, in the order the page holds them.
         /// </summary>
         public static List<T> FindAll<T>(Element root) where T : Element

@@ -23,9 +23,12 @@ namespace Valbedor.Tests
             return (wizard, vm, wizard.FindByName<CarouselViewControl>("carouselWizard"));
         }
 
-        private static View Shown(CarouselViewControl carousel) => ((Grid)carousel.Content).Children.Single(v => v.IsVisible);
+        /// <summary>The network step's "Not connected / Connecting... / Connected" line.</summary>
+        private static Label Status(WizardNetworkType step) => Find<Label>(step, l => new[] { "Not connected", "Connecting...", "Connected" }.Contains(l.Text));
 
-        private static async Task<T> ShowStep<T>(WizardViewModel vm, CarouselViewControl carousel) where T : View
+        internal static View Shown(CarouselViewControl carousel) => ((Grid)carousel.Content).Children.Single(v => v.IsVisible);
+
+        internal static async Task<T> ShowStep<T>(WizardViewModel vm, CarouselViewControl carousel) where T : View
         {
             while (!(Shown(carousel) is T))
             {
@@ -86,28 +89,31 @@ namespace Valbedor.Tests
         public async Task EthernetStepWaitsForTheCableAndAnAddress()
         {
             Product.Lan.Ip = "0.0.0.0";
-            var (_, vm, carousel) = await OpenWizard();
+            var (page, vm, carousel) = await OpenWizard();
             Product.Lan.Ip = "0.0.0.0";
             await NetworkModel.Instance.Query_LAN();
             var step = await ShowStep<WizardNetworkType>(vm, carousel);
-            await Ui(() => vm.EthernetConnectionCommand.Execute(null));
-            await Until(() => vm.Show_EthernetConnection && vm.ShowCancel);
-            Assert.Equal("0", vm.NetworkStatus);
+            var back = Find<Button>(page, b => b.Command == vm.Wizard_BackCommand);
+            Assert.True(back.IsVisible);
+            var status = Status(step);
+            await Ui(() => ((IButtonController)Find<Button>(step, b => b.Text == "ETHERNET")).SendClicked());
+            await Until(() => vm.Show_EthernetConnection && vm.ShowCancel && status.IsVisible && status.Text == "Not connected");
             Assert.False(vm.ShowNext);
 
             // The cable goes in: the product reports the link, then gets its address.
             Product.Notify("!LAN connected");
-            await Until(() => vm.NetworkStatus == "1");
+            await Until(() => status.IsVisible && status.Text == "Connecting...");
             Product.Lan.Ip = "192.168.1.23";
-            await Until(() => vm.NetworkStatus == "2" && vm.ShowNext, 15);
+            await Until(() => status.IsVisible && status.Text == "Connected" && vm.ShowNext, 15);
             Assert.Equal("192.168.1.23", NetworkModel.Instance.LAN_ipaddr);
+            Assert.False(back.IsVisible);
         }
 
         [Fact]
         public async Task WpsJoinsTheNetworkAndThePageClosesWhenTheProductIsReady()
         {
             var (_, vm, carousel) = await OpenWizard();
-            await ShowStep<WizardNetworkType>(vm, carousel);
+            var status = Status(await ShowStep<WizardNetworkType>(vm, carousel));
             await Ui(() => vm.WiFiConnectionMethodCommand.Execute(null));
             await Ui(() => vm.EnableWPSCommand.Execute(null));
             await Until(() => Top is WPSEnabled);
@@ -117,7 +123,7 @@ namespace Valbedor.Tests
             await Until(() => wps.WpsState == "2", 25);
             Assert.Equal(1f, wps.WpsProgress);
             await Until(() => Top is Wizard);
-            await Until(() => vm.NetworkStatus == "2" && vm.ShowNext, 15);
+            await Until(() => status.IsVisible && status.Text == "Connected" && vm.ShowNext, 15);
             Assert.Equal("HomeNet", NetworkModel.Instance.WAN_ssid);
         }
 
