@@ -30,6 +30,7 @@ namespace Valbedor
         /// SET is enabled only while every address of the network shown (Ethernet or Wi-Fi) is valid.
         /// </summary>
         public bool CanSet => (NetworkModel.Instance.IsEthernet ? LANValidators : WANValidators).All(v => v.IsValid);
+
         protected override void OnAppearing()
         {
             if (Xamarin.Forms.Device.RuntimePlatform == "iOS")

@@ -24,6 +24,13 @@ namespace Valbedor.Tests
             return ((Configuration)DetailPage(root), (ConfigurationViewModel)DetailPage(root).BindingContext);
         }
 
+        private static async Task<SourceConfigurationViewModel> OpenSources(ConfigurationViewModel vm)
+        {
+            await Ui(() => vm.StoreSourceConfigCommand.Execute(null));
+            await Until(() => Top is SourceConfiguration && !((SourceConfigurationViewModel)Top.BindingContext).IsBusy);
+            return (SourceConfigurationViewModel)Top.BindingContext;
+        }
+
         private static async Task Toast(string title, string message)
         {
             await Until(() => GlobalResources.Current.ToastNotification_IsVisible
@@ -110,9 +117,7 @@ namespace Valbedor.Tests
         public async Task SourceSlotsAreStoredOrDiscardedOnExit()
         {
             var (_, vm) = await OpenConfiguration();
-            await Ui(() => vm.StoreSourceConfigCommand.Execute(null));
-            await Until(() => Top is SourceConfiguration && !((SourceConfigurationViewModel)Top.BindingContext).IsBusy);
-            var sources = (SourceConfigurationViewModel)Top.BindingContext;
+            var sources = await OpenSources(vm);
             Assert.Equal("0", sources.ConfiguringSource);
 
             await Ui(() => sources.SelectedSource = sources.SourceConfigurationModel.SourceItem[3]);
@@ -124,9 +129,7 @@ namespace Valbedor.Tests
             Assert.Equal("TV", Product.Sources[3][1]);
 
             await Until(() => !CommandV2.IsGetting);
-            await Ui(() => vm.StoreSourceConfigCommand.Execute(null));
-            await Until(() => Top is SourceConfiguration && !((SourceConfigurationViewModel)Top.BindingContext).IsBusy);
-            sources = (SourceConfigurationViewModel)Top.BindingContext;
+            sources = await OpenSources(vm);
             await Ui(() => sources.SourceConfigurationModel.SRC_3_Legend = "Projector");
             PhoneServices.AnswerActionSheet = sheet => "Store Settings and Exit";
             await Ui(() => sources.ExitCommand.Execute(null));
@@ -138,9 +141,7 @@ namespace Valbedor.Tests
         public async Task OverviewListsEverySlotAsItIsWhenShown()
         {
             var (_, vm) = await OpenConfiguration();
-            await Ui(() => vm.StoreSourceConfigCommand.Execute(null));
-            await Until(() => Top is SourceConfiguration && !((SourceConfigurationViewModel)Top.BindingContext).IsBusy);
-            var sources = (SourceConfigurationViewModel)Top.BindingContext;
+            var sources = await OpenSources(vm);
             var overview = Find<Button>(Top, b => b.Text == "OVERVIEW");
             List<string> Shown() => FindAll<Label>(Find<StackLayout>(Top, l => BindableLayout.GetItemsSource(l) != null && l.IsVisible)).Select(l => l.Text).ToList();
 
