@@ -125,6 +125,8 @@ namespace Valbedor.Tests
             Assert.True(vm.UpdateRequired);
             await Ui(() => vm.CheckUpdateCommand.Execute(null));
             await Until(() => Top is Update);
+            // The page checks for firmware 2.5 s after it opens; that check ends first.
+            await Until(() => ((UpdateViewModel)Top.BindingContext).UpdateCheck_IsLatest, 10);
         }
 
         [Fact]
