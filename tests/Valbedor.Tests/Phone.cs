@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions;
@@ -59,7 +60,10 @@ namespace Valbedor.Tests
                 await Navigation.PopToRootAsync(false);
             });
             await Until(() => Top is Discovery);
-            // Pages left behind are let go, so their bindings no longer follow the models.
+            // Pages left behind are let go, so their bindings no longer follow the models. As in a
+            // newly started app, none of them still listens to the sections' static TappedEvent
+            // (the wizard's pages subscribe and never leave it).
+            typeof(AccordionSectionView).GetField(nameof(AccordionSectionView.TappedEvent), BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             GC.Collect();
             GC.WaitForPendingFinalizers();
             GC.Collect();
