@@ -25,8 +25,8 @@ namespace Plugin.BLE
         private readonly StringBuilder written = new StringBuilder();
         private Task notifying = Task.CompletedTask;
         private int mtu = 20;
-        private bool restarting;
-        private DateTime restarted;
+        /// <summary>When the restart after a factory restore is over, until a link has been told.</summary>
+        private DateTime? restartEnds;
         private int links;
 
         public SimulatedProduct()
@@ -145,12 +145,13 @@ namespace Plugin.BLE
             }
             Connected = true;
             int link = ++links;
-            if (restarting)
+            if (restartEnds != null)
             {
                 // The first link after a factory restore: the product says it is ready once its
                 // restart, 15 s from the restore, is over, if that link still holds.
-                restarting = false;
-                Task.Delay((int)Math.Max(0, (restarted - DateTime.Now).TotalMilliseconds)).ContinueWith(_ =>
+                var wait = restartEnds.Value - DateTime.Now;
+                restartEnds = null;
+                Task.Delay((int)Math.Max(0, wait.TotalMilliseconds)).ContinueWith(_ =>
                 {
                     if (links == link && Connected)
                         Notify("!RDY");
@@ -382,8 +383,7 @@ namespace Plugin.BLE
                 case "#FDR":
                     FactoryReset();
                     Notify(Ok);
-                    restarting = true;
-                    restarted = DateTime.Now.AddSeconds(15);
+                    restartEnds = DateTime.Now.AddSeconds(15);
                     break;
                 default:
                     Notify(Error);

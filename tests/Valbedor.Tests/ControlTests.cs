@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using CarouselView.FormsPlugin.Abstractions;
 using Valbedor.BLE;
 using Valbedor.Host;
@@ -30,6 +31,16 @@ namespace Valbedor.Tests
             await Until(() => DetailPage(root) is Advanced && GlobalResources.Current.IsFetched_Advanced, 20);
             await Quiet();
             return (AdvancedViewModel)DetailPage(root).BindingContext;
+        }
+
+        /// <summary>
+        /// Runs the command that opens the Update page and gives the page's view model.
+        /// </summary>
+        private static async Task<UpdateViewModel> OpenUpdate(ICommand open)
+        {
+            await Ui(() => open.Execute(null));
+            await Until(() => Top is Update);
+            return (UpdateViewModel)Top.BindingContext;
         }
 
         [Fact]
@@ -123,35 +134,28 @@ namespace Valbedor.Tests
 
             (_, vm) = await OpenControl(() => Product.MainVersion = "0.9.3");
             Assert.True(vm.UpdateRequired);
-            await Ui(() => vm.CheckUpdateCommand.Execute(null));
-            await Until(() => Top is Update);
+            var update = await OpenUpdate(vm.CheckUpdateCommand);
             // The page checks for firmware 2.5 s after it opens; that check ends first.
-            await Until(() => ((UpdateViewModel)Top.BindingContext).UpdateCheck_IsLatest, 10);
+            await Until(() => update.UpdateCheck_IsLatest, 10);
         }
 
         [Fact]
         public async Task UpdateCheckShowsLatestNewerOrError()
         {
             var advanced = await OpenAdvanced();
-            await Ui(() => advanced.CheckUpdateCommand.Execute(null));
-            await Until(() => Top is Update);
-            var update = (UpdateViewModel)Top.BindingContext;
+            var update = await OpenUpdate(advanced.CheckUpdateCommand);
             await Until(() => update.UpdateCheck_IsLatest, 10);
             await Ui(() => update.ExitUpdateCommand.Execute(null));
             await Until(() => Top is RootMasterDetailPage);
 
             Product.NetUpdate = "3.1.0";
-            await Ui(() => advanced.CheckUpdateCommand.Execute(null));
-            await Until(() => Top is Update);
-            update = (UpdateViewModel)Top.BindingContext;
+            update = await OpenUpdate(advanced.CheckUpdateCommand);
             await Until(() => update.UpdateCheck_IsAvaliable && update.UpdateCheck_NetVersion == "Net: Version 3.1.0", 10);
             await Ui(() => update.ExitUpdateCommand.Execute(null));
             await Until(() => Top is RootMasterDetailPage);
 
             Product.MainUpdate = "error";
-            await Ui(() => advanced.CheckUpdateCommand.Execute(null));
-            await Until(() => Top is Update);
-            update = (UpdateViewModel)Top.BindingContext;
+            update = await OpenUpdate(advanced.CheckUpdateCommand);
             await Until(() => update.UpdateCheck_IsError && !update.UpdateCheck_IsAvaliable, 10);
         }
 
@@ -159,9 +163,7 @@ namespace Valbedor.Tests
         public async Task UpdateShowsVersionAndProgressThenTheProductRestarts()
         {
             var (_, vm) = await OpenControl(() => Product.MainUpdate = "1.5.0");
-            await Ui(() => GlobalResources.Current.ShowUpdateCommand.Execute(null));
-            await Until(() => Top is Update);
-            var update = (UpdateViewModel)Top.BindingContext;
+            var update = await OpenUpdate(GlobalResources.Current.ShowUpdateCommand);
             await Until(() => update.UpdateCheck_IsAvaliable, 10);
             await Ui(() => update.StartUpdateCommand.Execute(null));
             await Until(() => update.UpdateTypeVersion == "Main Version: 1.5.0");
@@ -182,9 +184,7 @@ namespace Valbedor.Tests
                 Product.MainUpdate = "1.5.0";
                 Product.UpdateResult = "timeout";
             });
-            await Ui(() => vm.CheckUpdateCommand.Execute(null));
-            await Until(() => Top is Update);
-            var update = (UpdateViewModel)Top.BindingContext;
+            var update = await OpenUpdate(vm.CheckUpdateCommand);
             await Until(() => update.UpdateCheck_IsAvaliable, 10);
             await Ui(() => update.StartUpdateCommand.Execute(null));
             await Until(() => update.UpdateTimeOut && update.CanCancel, 10);

@@ -26,7 +26,7 @@ namespace Valbedor.Tests
         /// <summary>The network step's "Not connected / Connecting... / Connected" line.</summary>
         private static Label Status(WizardNetworkType step) => Find<Label>(step, l => new[] { "Not connected", "Connecting...", "Connected" }.Contains(l.Text));
 
-        internal static View Shown(CarouselViewControl carousel) => ((Grid)carousel.Content).Children.Single(v => v.IsVisible);
+        private static View Shown(CarouselViewControl carousel) => ((Grid)carousel.Content).Children.Single(v => v.IsVisible);
 
         internal static async Task<T> ShowStep<T>(WizardViewModel vm, CarouselViewControl carousel) where T : View
         {
