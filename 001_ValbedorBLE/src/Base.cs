@@ -33,7 +33,6 @@ namespace Valbedor.BLE
         /// </summary>
         private static StringBuilder s = new StringBuilder();
         private static bool IsConnected;
-        private static bool res;
         /// <summary>
         /// Holds the bytes of a reply line until its newline arrives; notifications can split one
         /// line across several packets.
@@ -111,12 +110,18 @@ namespace Valbedor.BLE
             adapter.ScanMode = ScanMode.LowLatency;
             OnScanningStateChanged(BleScanningState.Scanning);
             // The handler is attached only for the span of this await and detached when the scan
-            // completes, so it is never attached twice across scans.
+            // completes or throws, so it is never attached twice across scans.
             adapter.DeviceDiscovered += Adapter_DeviceDiscovered;
-            // Only devices advertising the discovery service UUID are reported.
-            await adapter.StartScanningForDevicesAsync(new Guid[] { Guid.Parse(Guids.GUID_Discovery) });
-            OnScanningStateChanged(BleScanningState.NotScanning);
-            adapter.DeviceDiscovered -= Adapter_DeviceDiscovered;
+            try
+            {
+                // Only devices advertising the discovery service UUID are reported.
+                await adapter.StartScanningForDevicesAsync(new Guid[] { Guid.Parse(Guids.GUID_Discovery) });
+            }
+            finally
+            {
+                OnScanningStateChanged(BleScanningState.NotScanning);
+                adapter.DeviceDiscovered -= Adapter_DeviceDiscovered;
+            }
             return true;
         }
 
@@ -295,6 +300,7 @@ namespace Valbedor.BLE
 
         public static async Task<bool> BleSendCommand(string value)
         {
+            bool res = false;
             if (currentDevice != null)
             {
                 try
@@ -340,8 +346,7 @@ namespace Valbedor.BLE
                     Console.WriteLine($"SendException {ex}");
                 }
             }
-            // res is a shared static, so this returns the outcome of the most recent send. That
-            // can also be a value left over from an earlier call.
+            // False when no device is connected or the send threw.
             return res;
         }
 
@@ -387,6 +392,7 @@ namespace Valbedor.BLE
                         var task = characteristic.WriteAsync(data);
                         if (await Task.WhenAny(task, Task.Delay(timeout)) == task)
                         {
+                            await task;
                             result = true;
                         }
                         else
@@ -402,12 +408,13 @@ namespace Valbedor.BLE
                 }
                 catch (Exception e)
                 {
-                    // An exception on one chunk does not stop the loop; the remaining chunks are
-                    // still sent.
+                    // An exception on one chunk ends the loop, so no part of the command after it
+                    // is sent.
                     result = false;
                     System.Diagnostics.Debug.WriteLine(e.Message);
                     if (Device.RuntimePlatform == "Android")
                         PingTimer.SendFailed();
+                    break;
                 }
             }
 
@@ -437,12 +444,13 @@ namespace Valbedor.BLE
         }
 
         /// <summary>
-        /// characteristic must already be set; Unsubscribe is reached both from BleDisconnectDevice
-        /// and from OnConnectStateChanged.
+        /// Does nothing before a connection has set characteristic; Unsubscribe is reached both from
+        /// BleDisconnectDevice and from OnConnectStateChanged.
         /// </summary>
         private static void Unsubscribe()
         {
-            characteristic.ValueUpdated -= Characteristic_ValueUpdate;
+            if (characteristic != null)
+                characteristic.ValueUpdated -= Characteristic_ValueUpdate;
         }
 
 
@@ -461,6 +469,7 @@ namespace Valbedor.BLE
                 currentDevice = null;
                 Unsubscribe();
                 s.Clear();
+                byteList.Clear();
             }
             EventHandler<BleConnectState> handler = ConnectStateChanged;
             if (handler != null)
@@ -471,6 +480,7 @@ namespace Valbedor.BLE
 
         private static void OnScanningStateChanged(BleScanningState value)
         {
+            scanningState = value;
             ScanningStateChanged?.Invoke(value, value);
         }
 

@@ -42,13 +42,16 @@ namespace Valbedor.BLE
             if (!success)
                 Valbedor.BLE.PingTimer.SendFailed();
 
-            // Busy-waits on a pool thread until a line starting "*CGV" or exactly "*ERR" arrives.
-            // On timeout the loop keeps running in the background.
+            DateTime startTime = DateTime.Now;
+
+            // Busy-waits on a pool thread until a line starting "*CGV" or exactly "*ERR" arrives,
+            // or the timeout passes.
             var task = Task.Run(() =>
             {
                 string input;
                 do
                 {
+                    if ((DateTime.Now - startTime).TotalMilliseconds > timeout) return null;
                     if (string.IsNullOrEmpty(Parser.response))
                     {
                         input = ".";
@@ -104,11 +107,14 @@ namespace Valbedor.BLE
             if (!success)
                 Valbedor.BLE.PingTimer.SendFailed();
 
+            DateTime startTime = DateTime.Now;
+
             var task = Task.Run(() =>
             {
                 string input;
                 do
                 {
+                    if ((DateTime.Now - startTime).TotalMilliseconds > timeout) return null;
                     if (string.IsNullOrEmpty(Parser.response))
                     {
                         input = "";
@@ -130,7 +136,8 @@ namespace Valbedor.BLE
             var response = await task.WithTimeout<string>(timeout);
             // Unlike GetConfig, the slot is cleared after the reply instead of before the send.
             Parser.response = null;
-            if (response == null)
+            // No reply and a device error both give null.
+            if (response == null || response == "*ERR")
                 return null;
 
             var result = response.Remove(0, 4);
@@ -148,12 +155,13 @@ namespace Valbedor.BLE
             DateTime startTime = DateTime.Now;
 
             // Waits for the multi-line block the parser builds between *DAF and *DAS, joined by
-            // newlines.
+            // newlines, for at most 10 s.
             var task = Task.Run(() =>
             {
                 string input;
                 do
                 {
+                    if ((DateTime.Now - startTime).TotalMilliseconds > 10000) return null;
                     if (string.IsNullOrEmpty(Parser.response))
                     {
                         input = "";
@@ -196,6 +204,8 @@ namespace Valbedor.BLE
             if (!success)
                 Valbedor.BLE.PingTimer.SendFailed();
 
+            DateTime startTime = DateTime.Now;
+
             // Succeeds only on an exact "*AOK"; any line starting "*ERR" fails at once. A timeout
             // gives default(bool), which is false.
             var task = Task.Run(() =>
@@ -203,6 +213,7 @@ namespace Valbedor.BLE
                 string input;
                 do
                 {
+                    if ((DateTime.Now - startTime).TotalMilliseconds > 5000) return false;
                     if (string.IsNullOrEmpty(Parser.response))
                     {
                         input = "";
@@ -240,11 +251,14 @@ namespace Valbedor.BLE
             if (!success)
                 return false;
 
+            DateTime startTime = DateTime.Now;
+
             var task = Task.Run(() =>
             {
                 string input;
                 do
                 {
+                    if ((DateTime.Now - startTime).TotalMilliseconds > 5000) return false;
                     if (string.IsNullOrEmpty(Parser.response))
                     {
                         input = "";

@@ -235,9 +235,9 @@ namespace Valbedor.BLE
             Legend = sSplit[1];
             Input = sSplit[2];
             Mute = sSplit[3] == "1";
-            Volume = sSplit[4];
-            VolumeProgress = SetVolumeProgress(Volume);
-            ProgressColour = ProgressActive;
+            Volume = Mute ? "Mute" : sSplit[4];
+            VolumeProgress = SetVolumeProgress(sSplit[4]);
+            ProgressColour = Mute ? ProgressMute : ProgressActive;
         }
         #endregion
         #region Private functions

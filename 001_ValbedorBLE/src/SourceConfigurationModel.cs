@@ -1027,7 +1027,7 @@ namespace Valbedor.BLE
         /// </summary>
         public async Task<bool> StoreSourceConfig()
         {
-            var result = false;
+            var result = true;
             List<string> SourceItems = new List<string>();
             // Line layout: #CSS, the bare slot number, then the input, legend, control type and
             // address each in double quotes, for example #CSS 0 "Internal" "CD" "1C" "1A" with the
@@ -1049,11 +1049,10 @@ namespace Valbedor.BLE
             // fails.
             foreach (var s in SourceItems)
             {
-                result = await CommandV2.SendCommand(s);
+                result &= await CommandV2.SendCommand(s);
             }
 
-            // Reflects only the last send, so earlier failures do not show in the return value;
-            // with no lines it would be false.
+            // True only when every slot was stored.
             return result;
         }
     }

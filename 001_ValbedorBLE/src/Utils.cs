@@ -77,7 +77,7 @@ namespace Valbedor.BLE
                     continue;
                 }
             }
-            if (start != -1) rtrn.Add(line.Substring(start, pos - start));
+            if (start != -1) rtrn.Add(line.Substring(start, Math.Min(pos, line.Length) - start));
             return rtrn.ToArray();
         }
 

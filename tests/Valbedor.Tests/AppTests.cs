@@ -31,6 +31,7 @@ namespace Valbedor.Tests
             Assert.False(vm.NoDevicesFound);
             await Ui(() => vm.SearchDevice.Execute(null));
             await Until(() => vm.IsScanning);
+            Assert.Equal(BleScanningState.Scanning, Base.ScanningState);
             await Until(() => vm.DeviceList.Count == 1);
             await Task.Delay(500);
             Assert.Single(vm.DeviceList);
@@ -43,6 +44,7 @@ namespace Valbedor.Tests
             Base.BleStopScan();
             await Until(() => vm.NoDevicesFound);
             Assert.Empty(vm.DeviceList);
+            Assert.Equal(BleScanningState.NotScanning, Base.ScanningState);
         }
 
         [Fact]

@@ -95,6 +95,14 @@ namespace Valbedor.Tests
             await Until(() => vm.ControlModel.Source == 3 && !vm.SourceList_IsVisible);
             Assert.Equal("TV", vm.ControlModel.Legend);
             Assert.Equal(3, Product.Source);
+
+            // A source picked while muted stays shown as muted.
+            await Ui(() => vm.SendMSRCommand.Execute("MU"));
+            await Until(() => vm.ControlModel.Volume == "Mute");
+            await Ui(() => vm.SwipeUpCommand.Execute(null));
+            await Ui(() => vm.SelectedSource = vm.ControlModel.SourceList[2]);
+            await Until(() => vm.ControlModel.Source == 2);
+            Assert.Equal("Mute", vm.ControlModel.Volume);
         }
 
         [Fact]

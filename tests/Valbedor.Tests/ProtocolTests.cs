@@ -89,6 +89,14 @@ namespace Valbedor.Tests
             Assert.True(await sources.StoreSourceConfig());
             Assert.Equal(12, product.Received.Count(l => l.StartsWith("#CSS")));
             Assert.Equal(new[] { "OT", "Projector", "NC", "3A" }, product.Sources[3]);
+
+            // The first slot goes unanswered, the other eleven are stored: the store failed.
+            product.Answering = false;
+            var store = sources.StoreSourceConfig();
+            await Until(() => product.Received.Count(l => l.StartsWith("#CSS")) == 13);
+            product.Answering = true;
+            Assert.False(await store);
+            Assert.Equal(24, product.Received.Count(l => l.StartsWith("#CSS")));
         }
 
         [Fact]
@@ -165,12 +173,42 @@ namespace Valbedor.Tests
         }
 
         [Fact]
-        public async Task ErrorReplyFailsCommandsAndEmptiesQueries()
+        public async Task ErrorReplyOrLostLinkFailsCommandsAndQueries()
         {
             await Connect();
             Assert.False(await CommandV2.SendCommand("#XYZ"));
             Assert.False(await UpdateModel.Instance.StartUpdate());
-            Assert.Equal("", await CommandV2.GetQuery("?XYZ"));
+            Assert.Null(await CommandV2.GetQuery("?XYZ"));
+
+            // Once the link is gone a send fails, though the one before it went through.
+            Assert.True(await Base.BleSendCommand("#PNG"));
+            await Base.BleDisconnectDevice();
+            Assert.False(await Base.BleSendCommand("#PNG"));
+        }
+
+        [Fact]
+        public async Task UnansweredRequestsTimeOutAndStopWaiting()
+        {
+            var product = await Connect();
+            product.Answering = false;
+            var ping = CommandV2.SendPNG();
+            var command = CommandV2.SendCommand("#MSR VP");
+            var query = CommandV2.GetQuery("&PID");
+            var config = CommandV2.GetConfig("?CGV ", "mhr");
+            var data = CommandV2.GetData("?APL");
+            Assert.False(await ping);
+            Assert.False(await command);
+            Assert.Null(await query);
+            Assert.Null(await config);
+            Assert.Empty(await data);
+
+            // No wait goes on in the background: the process is all but idle.
+            await Task.Delay(500);
+            var process = System.Diagnostics.Process.GetCurrentProcess();
+            var busy = process.TotalProcessorTime;
+            await Task.Delay(1000);
+            process.Refresh();
+            Assert.True(process.TotalProcessorTime - busy < TimeSpan.FromMilliseconds(500));
         }
 
         [Fact]
