@@ -32,8 +32,9 @@ namespace Valbedor
         //##############################
         protected override void OnAppearing()
         {
-            // Runs on every appearance and adds the same three section views to viewLayout again.
-            AddLayout();
+            // The three section views are added on the first appearance only.
+            if (viewLayout.Children.Count == 0)
+                AddLayout();
             // TappedEvent is static, so the handler must be removed in OnDisappearing or hidden
             // pages keep receiving taps.
             AccordionSectionView.TappedEvent += AccordionSectionView_TappedEvent;

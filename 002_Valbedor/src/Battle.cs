@@ -193,6 +193,7 @@ namespace Valbedor
                             directionIndex = 0;
                         }
                         add = 1;
+                        found = false;
                         if (eFleet.CurrentHex.Equals(toHex))
                         {
                             if (eFleet.CurrentHex.Neighbors.Count > 0)
@@ -380,16 +381,16 @@ namespace Valbedor
                                 }
                             }
                         }
-                        // The start index comes from the enemy's neighbour list but is then used
-                        // on the player's. The two lists can differ in length, so the index may
-                        // point at a different direction.
-                        directionIndex = eFleet.CurrentHex.Neighbors.IndexOf(pFleet.CurrentHex) + eFleet.CurrentHex.Neighbors.Count / 2;
-                        directionIndex %= eFleet.CurrentHex.Neighbors.Count;
+                        // If the first search found nothing, this second search aims away from the
+                        // enemy fleet and accepts any free, visible, gate-free neighbour.
+                        directionIndex = pFleet.CurrentHex.Neighbors.IndexOf(eFleet.CurrentHex) + pFleet.CurrentHex.Neighbors.Count / 2;
+                        directionIndex %= pFleet.CurrentHex.Neighbors.Count;
                         if (directionIndex < 0)
                         {
                             directionIndex = 0;
                         }
                         add = 1;
+                        found = false;
                         if (pFleet.CurrentHex.Equals( toHex))
                         {
                             if (pFleet.CurrentHex.Neighbors.Count > 0)

@@ -49,9 +49,10 @@ namespace Valbedor
 
         protected override void OnAppearing()
         {
-            // Runs on every appearance, so each return to the page adds the seven sections to
-            // viewLayout again.
-            AddLayout();
+            // The seven sections are added on the first appearance only, not again on each return
+            // to the page.
+            if (viewLayout.Children.Count == 0)
+                AddLayout();
             // TappedEvent is static, so the handler is attached only while the page is visible and
             // detached in OnDisappearing; otherwise the page would stay referenced and keep
             // scrolling after it is hidden.

@@ -159,6 +159,16 @@ namespace Valbedor
             }
             catch (Exception)
             {
+                // A scan that cannot start or fails ends like one that found nothing, so the user
+                // can search again.
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    if (DeviceList.Count == 0)
+                    {
+                        NoDevicesFound = true;
+                    }
+                    IsScanning = false;
+                });
             }
         }
 

@@ -50,13 +50,14 @@ namespace Valbedor
 
         public static void BLEStateIsOn()
         {
-            if (page.IsModal())
+            // Checked when the pop runs, so a second "on" queued before it pops nothing more.
+            Device.BeginInvokeOnMainThread(async () =>
             {
-                Device.BeginInvokeOnMainThread(async () =>
+                if (page.IsModal())
                 {
                     await Application.Current.MainPage.Navigation.PopModalAsync();
-                });
-            }
+                }
+            });
         }
 
         /// <summary>

@@ -156,6 +156,11 @@ namespace Valbedor
         }
 
 
+        /// <summary>
+        /// Counts the notices asked for, so an older notice's timer leaves a newer one showing.
+        /// </summary>
+        private int toastNumber;
+
         public void ShowToastNotification(bool state, string title, string message){
 
             // For "Store" the caller's title is replaced by a success or failure title taken from
@@ -165,6 +170,7 @@ namespace Valbedor
                 title = state ? "Store Successful." : "Store Failed!";
             }
             Device.BeginInvokeOnMainThread(async () => {
+                int toast = ++toastNumber;
                 // Hides any notice already showing and waits 1.2 s per pass so the old one fades
                 // before the new one appears; the loop runs at least once, so each notice starts
                 // at least 1.2 s late.
@@ -178,10 +184,11 @@ namespace Valbedor
                 ToastNotification_Title = title;
                 ToastNotification_Message = message;
                 ToastNotification_IsSet = state;
-                // Each notice stays up for 3.7 s; a newer notice that hides this one is shown
-                // again by this same timer.
+                // Each notice stays up for 3.7 s; a newer notice that came meanwhile is left for
+                // its own timer.
                 await Task.Delay(3700);
-                ToastNotification_IsVisible = false;
+                if (toast == toastNumber)
+                    ToastNotification_IsVisible = false;
             });
         }
 
@@ -224,11 +231,14 @@ namespace Valbedor
                     {
                         ShowToastNotification(true, "Network", "Ethernet Connected");
                         await Task.Delay(5000);
+                        // Asked again once a second until the address comes, 10 times at most.
+                        int tries = 0;
                         do
                         {
+                            if (tries++ > 0) await Task.Delay(1000);
                             await NetworkModel.Query_LAN();
                         }
-                        while (NetworkModel.LAN_ipaddr == "0.0.0.0");
+                        while (NetworkModel.LAN_ipaddr == "0.0.0.0" && tries < 10);
                         // One more LAN query after a valid address so the remaining LAN fields are
                         // refreshed once the address is settled.
                         await NetworkModel.Query_LAN();
@@ -245,12 +255,15 @@ namespace Valbedor
                     {
                         ShowToastNotification(true, "Network", "Wi-Fi Connected");
                         await Task.Delay(5000); // Work control takes some time to get IP address from AP.
+                        // Asked again once a second until the address comes, 10 times at most.
+                        int tries = 0;
                         do
                         {
+                            if (tries++ > 0) await Task.Delay(1000);
                             await NetworkModel.Query_WAN();
                             await NetworkModel.Query_SSID();
                         }
-                        while (NetworkModel.WAN_ipaddr == "0.0.0.0");
+                        while (NetworkModel.WAN_ipaddr == "0.0.0.0" && tries < 10);
                     }
                     else
                     {
@@ -273,7 +286,7 @@ namespace Valbedor
                 case "UpdateProgress":
                     // The progress arrives as a string; below 100 keeps the updating indicator on,
                     // 100 or more clears it, and a value that is not numeric throws here.
-                    if (Convert.ToDouble((sender as UpdateModel).UpdateProgress) < 100)
+                    if (Convert.ToDouble((sender as UpdateModel).UpdateProgress, System.Globalization.CultureInfo.InvariantCulture) < 100)
                     {
                         ShowIsUpdating(true);
                     }

@@ -66,10 +66,9 @@ namespace Valbedor
         }
         public async void FetchSorceConfiguration()
         {
-            // IsBusy is set before the guard, so if another CommandV2 get is running it stays true
-            // and this fetch is skipped.
+            // Busy until fetched; a CommandV2 get that is running finishes first.
             IsBusy = true;
-            if (CommandV2.IsGetting) return;
+            while (CommandV2.IsGetting) await Task.Delay(250);
             // CommandV2.IsGetting acts as a shared lock that keeps gets from overlapping each
             // other and the network handlers.
             CommandV2.IsGetting = true;

@@ -96,6 +96,9 @@ namespace Valbedor
 
         async void Entry_Unfocused(object sender, FocusEventArgs e)
         {
+            // Another entry can take focus during the wait, so this entry and its value are kept.
+            var entry = (Entry)sender;
+            var oldValue = this.oldValue;
             // The 100 ms wait lets a Completed event raised alongside the unfocus set isCompleted
             // before it is checked; without it a confirmed entry could be reverted.
             await Task.Delay(100);

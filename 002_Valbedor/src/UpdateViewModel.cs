@@ -341,7 +341,7 @@ namespace Valbedor
         {
             // A progress of "42.6" shows "43%" and sets UpdateProgress to 0.426; a value that is
             // not numeric throws before dispatch.
-            double progress = Convert.ToDouble(value);
+            double progress = Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
             Device.BeginInvokeOnMainThread(() => {
                 IsFUS = false;
                 IsFUP = true;

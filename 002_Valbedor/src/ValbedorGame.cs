@@ -719,8 +719,10 @@ namespace Valbedor
                 }
 
                 // Clicking the splitting fleet's own hex cancels the dialogue without any change.
-                selectedFleet.CurrentHex.MouseFocused = false;
-                if (Vector2.DistanceSquared(selectedFleet.CurrentHex.Position, cursorPos) < 900)
+                // A split of every ship can leave no fleet selected.
+                if (selectedFleet != null)
+                    selectedFleet.CurrentHex.MouseFocused = false;
+                if (selectedFleet != null && Vector2.DistanceSquared(selectedFleet.CurrentHex.Position, cursorPos) < 900)
                 {
                     selectedFleet.CurrentHex.MouseFocused = true;
                     if (rightClicked || leftClicked)

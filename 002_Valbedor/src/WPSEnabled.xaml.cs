@@ -40,6 +40,9 @@ namespace Valbedor
             BindingContext = null;
             SizeChanged -= OnSizeChanged;
             vm.PropertyChanged -= Vm_PropertyChanged;
+            // Once the page is closed, by any way, its view model no longer follows the product.
+            if (!this.IsModal())
+                vm.Unsubscribe();
         }
 
         async void TitleAnimation()

@@ -168,7 +168,7 @@ namespace Valbedor
             });
         }
 
-        void Unsubscribe()
+        public void Unsubscribe()
         {
             DeviceStatusModel.Instance.PropertyChanged -= DeviceStatus_PropertyChanged;
             NetworkModel.Instance.PropertyChanged -= NetworkModel_PropertyChanged;

@@ -61,9 +61,9 @@ namespace Valbedor
                 if (_selectedAccessPoint == null) { return; }
 
                 ConnectToAccessPoint(_selectedAccessPoint);
-                // Assigned to the field without raising PropertyChanged, so the bound list keeps
-                // showing the row as selected until it is replaced.
-                _selectedAccessPoint = null;
+                // Clearing it re-enters this setter, which stops at the null check, and clears
+                // the list's selection too.
+                SelectedAccessPoint = null;
             }
         }
 

@@ -241,11 +241,14 @@ namespace Valbedor
                     await Task.Delay(5000);
 
 
-                    //It sometimes takes a moment to get the ipaddress so we need to recheck until we receive it.
+                    //It sometimes takes a moment to get the ipaddress so we need to recheck until we receive it,
+                    //once a second, 10 times at most.
+                    int tries = 0;
                     do
                     {
+                        if (tries++ > 0) await Task.Delay(1000);
                         await NetworkModel.Query_LAN();
-                    } while (NetworkModel.LAN_ipaddr == "0.0.0.0");
+                    } while (NetworkModel.LAN_ipaddr == "0.0.0.0" && tries < 10);
 
                     if (NetworkModel.LAN_ipaddr != "0.0.0.0")
                     {
@@ -271,12 +274,15 @@ namespace Valbedor
                     NetworkStatus = "1";
                     await Task.Delay(5000);
 
-                    //It sometimes takes a moment to get the ipaddress so we need to recheck until we receive it.
+                    //It sometimes takes a moment to get the ipaddress so we need to recheck until we receive it,
+                    //once a second, 10 times at most.
+                    int tries = 0;
                     do
                     {
+                        if (tries++ > 0) await Task.Delay(1000);
                         await NetworkModel.Query_WAN();
                         await NetworkModel.Query_SSID();
-                    } while (NetworkModel.WAN_ipaddr == "0.0.0.0");
+                    } while (NetworkModel.WAN_ipaddr == "0.0.0.0" && tries < 10);
 
                     if (NetworkModel.WAN_ipaddr != "0.0.0.0")
                     {

@@ -62,10 +62,14 @@ namespace Plugin.BLE
         /// <summary>
         /// Runs until ScanTimeout passes, the scan is stopped or a new scan replaces it; the product
         /// is reported once, a moment after the start, when it is in range and advertises one of
-        /// the services asked for.
+        /// the services asked for. A radio that is off cannot scan.
         /// </summary>
         public async Task StartScanningForDevicesAsync(Guid[] serviceUuids)
         {
+            if (radio.State != BluetoothState.On)
+            {
+                throw new InvalidOperationException("Bluetooth is off");
+            }
             scan?.Cancel();
             var token = (scan = new CancellationTokenSource(ScanTimeout)).Token;
             try

@@ -85,11 +85,15 @@ namespace Valbedor.Tests
         [Fact]
         public async Task BluetoothOffShowsEnableBluetoothUntilItIsOnAgain()
         {
-            await Home();
+            var vm = (DiscoveryViewModel)(await Home()).BindingContext;
             Radio.SetState(BluetoothState.Off);
             await Until(() => Top is EnableBLE);
+            // A search while the radio is off finds nothing; once it is on, Discovery lists the product.
+            await Ui(() => vm.SearchDevice.Execute(null));
+            await Until(() => !vm.IsScanning && vm.NoDevicesFound);
             Radio.SetState(BluetoothState.On);
             await Until(() => Top is Discovery);
+            await Until(() => vm.DeviceList.Count == 1);
         }
 
         [Fact]

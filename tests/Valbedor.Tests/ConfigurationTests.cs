@@ -117,7 +117,16 @@ namespace Valbedor.Tests
         public async Task SourceSlotsAreStoredOrDiscardedOnExit()
         {
             var (_, vm) = await OpenConfiguration();
-            var sources = await OpenSources(vm);
+            // Opened while another read holds the link, the slots are read once it is done.
+            CommandV2.IsGetting = true;
+            await Ui(() => vm.StoreSourceConfigCommand.Execute(null));
+            await Until(() => Top is SourceConfiguration);
+            var sources = (SourceConfigurationViewModel)Top.BindingContext;
+            await Task.Delay(500);
+            Assert.True(sources.IsBusy);
+            CommandV2.IsGetting = false;
+            await Until(() => !sources.IsBusy);
+            Assert.Contains("?CGS", Product.Received);
             Assert.Equal("0", sources.ConfiguringSource);
 
             await Ui(() => sources.SelectedSource = sources.SourceConfigurationModel.SourceItem[3]);
@@ -127,6 +136,8 @@ namespace Valbedor.Tests
             await Ui(() => sources.ExitCommand.Execute(null));
             await Until(() => Top is RootMasterDetailPage);
             Assert.Equal("TV", Product.Sources[3][1]);
+            // Back on the page, its sections are not built again, so the link is not held.
+            Assert.False(CommandV2.IsGetting);
 
             await Until(() => !CommandV2.IsGetting);
             sources = await OpenSources(vm);
@@ -179,6 +190,16 @@ namespace Valbedor.Tests
             await Until(() => Top is WiFiAccessPoint);
             var list = (WiFiAccessPointViewModel)Top.BindingContext;
             await Until(() => list.AccessPointList.Count == 4);
+            // A tap on a secured network asks for its password; cancelled, a tap on the same row
+            // asks again.
+            var rows = Find<ListView>(Top);
+            var home = list.AccessPointList.First(a => a.Ssid == "HomeNet");
+            for (int tap = 0; tap < 2; tap++)
+            {
+                await Ui(() => list.CancelWiFiConnectCommand.Execute(null));
+                await Ui(() => rows.SelectedItem = home);
+                Assert.True(list.ShowAccessPointConnect);
+            }
             await Ui(() => list.SelectedAccessPoint = list.AccessPointList.First(a => a.Ssid == "Cafe"));
             await Until(() => Top is RootMasterDetailPage);
             await Toast("Network", "Wi-Fi Connected");
@@ -190,6 +211,23 @@ namespace Valbedor.Tests
             await Until(() => Product.Ssid == "" && vm.NetworkModel.WAN_ipaddr == "0.0.0.0");
             Assert.Contains("Alert: Forget Wi-Fi Network: Select OK to forget the connected Wi-Fi Network. -> OK", PhoneServices.Alerts);
             await Until(() => Product.Received.Skip(sent).Contains("?SSI"), 10);
+
+            // Joined where no address is given (a static setting with none): the app asks again a
+            // few times, then stops and is no longer busy.
+            Product.Wan.Static = true;
+            await Ui(() => vm.ScanWiFiCommand.Execute(null));
+            await Until(() => Top is WiFiAccessPoint);
+            list = (WiFiAccessPointViewModel)Top.BindingContext;
+            await Until(() => list.AccessPointList.Count == 4);
+            await Quiet();
+            sent = Product.Received.Count;
+            await Ui(() => list.SelectedAccessPoint = list.AccessPointList.First(a => a.Ssid == "Cafe"));
+            await Until(() => Top is RootMasterDetailPage);
+            await Until(() => !GlobalResources.Current.IsBusy, 30);
+            int asked = Product.Received.Skip(sent).Count(l => l == "?WAN");
+            Assert.InRange(asked, 1, 12);
+            await Task.Delay(2000);
+            Assert.Equal(asked, Product.Received.Skip(sent).Count(l => l == "?WAN"));
         }
 
         [Fact]
@@ -203,6 +241,21 @@ namespace Valbedor.Tests
 
             await Ui(() => vm.NetworkModel.WAN_dhcp = false);
             var gateway = staticIP.FindByName<Entry>("Gateway");
+            // An edit left unconfirmed is undone, also when focus goes straight on to the next entry.
+            var mask = FindAll<Entry>(staticIP)[6];
+            string maskBefore = mask.Text;
+            void Focus(Entry entry, bool focused) => ((IVisualElementController)entry).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, focused);
+            await Ui(() =>
+            {
+                Focus(mask, true);
+                mask.Text = "255.255.0.0";
+                Focus(mask, false);
+                Focus(gateway, true);
+            });
+            await Task.Delay(300);
+            Assert.Equal(maskBefore, mask.Text);
+            await Ui(() => Focus(gateway, false));
+            await Task.Delay(300);
             var set = Find<Button>(staticIP, b => b.Text == "SET");
             Assert.True(gateway.IsEnabled);
             Assert.True(set.IsEnabled);

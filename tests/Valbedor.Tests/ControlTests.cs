@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -155,6 +156,8 @@ namespace Valbedor.Tests
             await Until(() => update.UpdateCheck_IsLatest, 10);
             await Ui(() => update.ExitUpdateCommand.Execute(null));
             await Until(() => Top is RootMasterDetailPage);
+            // Back on the page, its sections are not built again, so the link is not held.
+            Assert.False(CommandV2.IsGetting);
 
             Product.NetUpdate = "3.1.0";
             update = await OpenUpdate(advanced.CheckUpdateCommand);
@@ -173,6 +176,21 @@ namespace Valbedor.Tests
             var (_, vm) = await OpenControl(() => Product.MainUpdate = "1.5.0");
             var update = await OpenUpdate(GlobalResources.Current.ShowUpdateCommand);
             await Until(() => update.UpdateCheck_IsAvaliable, 10);
+            // Progress with a decimal point reads the same on a phone set to a comma-decimal language.
+            var culture = CultureInfo.DefaultThreadCurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            CultureInfo.DefaultThreadCurrentCulture = comma;
+            try
+            {
+                Product.Notify("!FUP main 42.6");
+                await Until(() => update.UpdatePercent == "43%");
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = culture;
+            }
             await Ui(() => update.StartUpdateCommand.Execute(null));
             await Until(() => update.UpdateTypeVersion == "Main Version: 1.5.0");
             await Until(() => update.IsFUE && update.UpdatePercent == "100%", 10);
@@ -275,6 +293,17 @@ namespace Valbedor.Tests
             Product.Notify("!LAN connected");
             await Until(() => GlobalResources.Current.ToastNotification_IsVisible && GlobalResources.Current.ToastNotification_Message == "Ethernet Connected", 10);
             await Until(() => NetworkModel.Instance.LAN_ipaddr == "192.168.1.40", 15);
+
+            // Unplugged and plugged in again where no address is given: the app asks again a few
+            // times, then stops.
+            Product.Lan.Ip = "0.0.0.0";
+            int sent = Product.Received.Count;
+            Product.Notify("!LAN disconnected", "!LAN connected");
+            await Task.Delay(17000);
+            int asked = Product.Received.Skip(sent).Count(l => l == "?LAN");
+            Assert.InRange(asked, 2, 14);
+            await Task.Delay(2000);
+            Assert.Equal(asked, Product.Received.Skip(sent).Count(l => l == "?LAN"));
         }
     }
 }

@@ -90,6 +90,16 @@ namespace Valbedor.Tests
             Assert.True(Player.SplitThisTurn);
             Click(new Vector2(104, 657));
             Assert.False(ValbedorGame.splittingDialogue);
+
+            // Splitting off every ship of the only fleet leaves none that can still act.
+            Call("initializeNewGame", 15, 15, 250, 250);
+            Click(new Vector2(104, 657));
+            ValbedorGame.splitFleetSize = Player.NumShips;
+            to = Player.CurrentHex.Neighbors.Find(h => h.OpenForFleet);
+            Click(to.Position);
+            Assert.Equal(250, to.Occupant.NumShips);
+            Assert.Same(to.Occupant, Assert.Single(ValbedorGame.pFleets));
+            Assert.Null(ValbedorGame.selectedFleet);
         }
 
         [Fact]
@@ -136,6 +146,28 @@ namespace Valbedor.Tests
             while (!battle.updateBattle(false)) { }
             Assert.NotSame(before, Player.CurrentHex);
             Assert.DoesNotContain(Player.CurrentHex.Neighbors, h => h == enemy.CurrentHex);
+
+            // At the board's edge every safe hex is next to the enemy, and the hex straight away
+            // from it holds a gate: the retreat takes a free hex, not the gate.
+            Board board = ValbedorGame.activeSystem.board;
+            Player.moveTo(board.Hexes[0, 12]);
+            enemy.moveTo(board.Hexes[0, 13]);
+            battle = new Battle(Player, enemy, ValbedorFaction.Player);
+            battle.updateBattle(true);
+            battle.updateBattle(false);
+            while (!battle.updateBattle(false)) { }
+            Assert.NotSame(board.Hexes[0, 12], Player.CurrentHex);
+            Assert.Null(Player.CurrentHex.MyGate);
+
+            // The same for an enemy fleet retreating beside the player's gate.
+            Player.moveTo(board.Hexes[9, 6]);
+            enemy.moveTo(board.Hexes[9, 7]);
+            battle = new Battle(Player, enemy, ValbedorFaction.Enemy);
+            battle.updateBattle(true);
+            battle.updateBattle(false);
+            while (!battle.updateBattle(false)) { }
+            Assert.NotSame(board.Hexes[9, 7], enemy.CurrentHex);
+            Assert.Null(enemy.CurrentHex.MyGate);
         }
 
         [Fact]

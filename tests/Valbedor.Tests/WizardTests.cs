@@ -107,6 +107,21 @@ namespace Valbedor.Tests
             await Until(() => status.IsVisible && status.Text == "Connected" && vm.ShowNext, 15);
             Assert.Equal("192.168.1.23", NetworkModel.Instance.LAN_ipaddr);
             Assert.False(back.IsVisible);
+
+            // Unplugged and plugged in again where no address is given: the app asks again a few
+            // times, then stops.
+            Product.Notify("!LAN disconnected");
+            await Until(() => status.Text == "Not connected");
+            Product.Lan.Ip = "0.0.0.0";
+            int sent = Product.Received.Count;
+            Product.Notify("!LAN connected");
+            await Until(() => status.Text == "Connecting...");
+            await Task.Delay(17000);
+            int asked = Product.Received.Skip(sent).Count(l => l == "?LAN");
+            Assert.InRange(asked, 1, 12);
+            await Task.Delay(2000);
+            Assert.Equal(asked, Product.Received.Skip(sent).Count(l => l == "?LAN"));
+            Assert.Equal("Connecting...", status.Text);
         }
 
         [Fact]
@@ -115,6 +130,17 @@ namespace Valbedor.Tests
             var (_, vm, carousel) = await OpenWizard();
             var status = Status(await ShowStep<WizardNetworkType>(vm, carousel));
             await Ui(() => vm.WiFiConnectionMethodCommand.Execute(null));
+            // Left with the phone's back button, the page no longer closes a page on a restart.
+            await Ui(() => vm.EnableWPSCommand.Execute(null));
+            await Until(() => Top is WPSEnabled);
+            await Ui(() => Navigation.Navigation.PopModalAsync());
+            await Ui(() => vm.ScanWiFiCommand.Execute(null));
+            await Until(() => Top is WiFiAccessPoint);
+            Product.Notify("!BOT", "!RDY");
+            await Task.Delay(1500);
+            Assert.IsType<WiFiAccessPoint>(Top);
+            await Ui(() => Navigation.Navigation.PopModalAsync());
+
             await Ui(() => vm.EnableWPSCommand.Execute(null));
             await Until(() => Top is WPSEnabled);
             var wps = (WPSEnabledViewModel)Top.BindingContext;
@@ -133,16 +159,34 @@ namespace Valbedor.Tests
             var (_, vm, carousel) = await OpenWizard();
             await ShowStep<WizardNetworkType>(vm, carousel);
             await Ui(() => vm.WiFiConnectionMethodCommand.Execute(null));
-            await Ui(() => vm.ScanWiFiCommand.Execute(null));
-            await Until(() => Top is WiFiAccessPoint);
-            var list = (WiFiAccessPointViewModel)Top.BindingContext;
-            await Until(() => list.AccessPointList.Count == 4);
-            await Ui(() => list.SelectedAccessPoint = list.AccessPointList.First(a => a.Ssid == "Upstairs"));
-            Assert.True(list.ShowAccessPointConnect);
-            list.AccessPointModel.Passphrase = "battery staple";
-            await Quiet();
-            await Ui(() => list.ConnectWiFiCommand.Execute(null));
-            await Until(() => Top is Wizard);
+            async Task Join()
+            {
+                await Ui(() => vm.ScanWiFiCommand.Execute(null));
+                await Until(() => Top is WiFiAccessPoint);
+                var list = (WiFiAccessPointViewModel)Top.BindingContext;
+                await Until(() => list.AccessPointList.Count == 4);
+                await Ui(() => list.SelectedAccessPoint = list.AccessPointList.First(a => a.Ssid == "Upstairs"));
+                Assert.True(list.ShowAccessPointConnect);
+                list.AccessPointModel.Passphrase = "battery staple";
+                await Quiet();
+                await Ui(() => list.ConnectWiFiCommand.Execute(null));
+                await Until(() => Top is Wizard);
+            }
+
+            // The first time the product gets no address (a static setting with none): the app
+            // asks again a few times, then stops and is no longer busy.
+            Product.Wan.Static = true;
+            int sent = Product.Received.Count;
+            await Join();
+            await Until(() => vm.NetworkStatus == "1", 10);
+            await Until(() => !GlobalResources.Current.IsBusy, 30);
+            int asked = Product.Received.Skip(sent).Count(l => l == "?WAN");
+            Assert.InRange(asked, 1, 12);
+            await Task.Delay(2000);
+            Assert.Equal(asked, Product.Received.Skip(sent).Count(l => l == "?WAN"));
+
+            Product.Wan.Static = false;
+            await Join();
             await Until(() => vm.NetworkStatus == "2" && vm.ShowNext, 15);
             Assert.Equal("Upstairs", NetworkModel.Instance.WAN_ssid);
             Assert.Contains("#APC \"Upstairs\" WPA/WPA2 \"battery staple\"", Product.Received);
@@ -172,11 +216,22 @@ namespace Valbedor.Tests
         [Fact]
         public async Task LinkDroppingDuringTheWizardReturnsToDiscovery()
         {
-            await OpenWizard();
+            var (_, vm, _) = await OpenWizard();
+            await Ui(() => vm.ScanWiFiCommand.Execute(null));
+            await Until(() => Top is WiFiAccessPoint);
             Radio.SetState(Plugin.BLE.Abstractions.BluetoothState.Off);
             await Until(() => Top is EnableBLE);
             Assert.IsType<Discovery>(Navigation.CurrentPage);
-            Radio.SetState(Plugin.BLE.Abstractions.BluetoothState.On);
+            // The radio reports "on" twice before the page closes: only that page closes.
+            await Ui(() =>
+            {
+                Radio.SetState(Plugin.BLE.Abstractions.BluetoothState.On);
+                Radio.SetState(Plugin.BLE.Abstractions.BluetoothState.On);
+            });
+            await Until(() => !(Top is EnableBLE));
+            await Task.Delay(500);
+            Assert.IsType<WiFiAccessPoint>(Top);
+            await Ui(() => Navigation.Navigation.PopModalAsync());
             await Until(() => Top is Discovery);
         }
     }
