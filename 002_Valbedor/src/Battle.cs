@@ -54,8 +54,8 @@ namespace Valbedor
             {
                 //enemy first strike
                 case BattleStage.EnemyFirstStrike:
-                    // The attacker shoots first with up to 20 ships at double the hit rate. Combat
-                    // then alternates, beginning with the side that was struck.
+                    // The attacker shoots first with up to 20 ships at double the hit rate, then
+                    // attacks as usual; combat alternates from there.
                     enemyFirstStrike();
                     stage = BattleStage.EnemyAttack;
                     if (pFleet.NumShips <= 0)
@@ -123,9 +123,9 @@ namespace Valbedor
                     {
                         //go through and find empty and visible hexes
                         Hex toHex = eFleet.CurrentHex;
-                        // IndexOf the fleet's own hex in its neighbour list is always -1, so this
-                        // start index is Count/2 - 1. The clamp below catches a negative value.
-                        int directionIndex = eFleet.CurrentHex.Neighbors.IndexOf(eFleet.CurrentHex) + eFleet.CurrentHex.Neighbors.Count / 2;
+                        // The search starts at the direction opposite the player fleet. The clamp
+                        // below catches a negative value.
+                        int directionIndex = eFleet.CurrentHex.Neighbors.IndexOf(pFleet.CurrentHex) + eFleet.CurrentHex.Neighbors.Count / 2;
                         directionIndex %= eFleet.CurrentHex.Neighbors.Count;
                         if (directionIndex < 0)
                         {

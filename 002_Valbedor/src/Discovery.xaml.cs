@@ -57,12 +57,16 @@ namespace Valbedor
 
             TitleAnimation();
             vm.StartScan();
-            StartScanningUI();
+            // StartScan does nothing while connected, so no scanning is shown then.
+            if (BLE.Base.ConnectState != BLE.BleConnectState.Connected)
+                StartScanningUI();
         }
 
         protected override async void OnDisappearing()
         {
             base.OnDisappearing();
+            // The view model left behind no longer drives this page.
+            vm.PropertyChanged -= Vm_PropertyChanged;
             // The null-conditional call skips UnloadAsync when the binding context is not a
             // BaseViewModel.
             await (this.BindingContext as BaseViewModel)?.UnloadAsync();
@@ -135,6 +139,11 @@ namespace Valbedor
             }
 
 
+            // Fresh animations each time, so segments added for an earlier scan are not carried
+            // over.
+            ShowScanningText = new Animation();
+            pulseText = new Animation();
+
             // Fades start from the current opacity rather than a fixed value, so a show that
             // interrupts a half-finished hide continues from where it is.
             ShowScanningText.Add(0, 1, new Animation((d) => ScanningText.Opacity = d, ScanningText.Opacity, 1, Easing.SinInOut));
@@ -162,6 +171,7 @@ namespace Valbedor
             // ScanningText.Opacity.
             this.AbortAnimation("pulseText");
 
+            HideScanningText = new Animation();
             HideScanningText.Add(0, 1, new Animation((d) => ScanningText.Opacity = d, ScanningText.Opacity, 0, Easing.SinInOut));
             HideScanningText.Add(0, 1, new Animation((d) => Scan.Opacity = d, Scan.Opacity, 1, Easing.SinInOut));
 

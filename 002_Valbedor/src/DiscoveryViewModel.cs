@@ -139,9 +139,9 @@ namespace Valbedor
                 // Clearing before subscribing means results from an earlier scan are not mixed
                 // with the new ones.
                 DeviceList.Clear();
-                // The handler is added on every scan and removed only in UnloadAsync, so repeated
-                // scans on the same page can attach it more than once; the Contains check keeps
-                // the list free of duplicates.
+                // The handler is attached once however many scans the page runs, and removed in
+                // UnloadAsync.
+                Base.DeviceFoundEvent -= Ble_DeviceDiscovered;
                 Base.DeviceFoundEvent += Ble_DeviceDiscovered;
 
                 // Awaits the whole scan, so the empty check below runs only after scanning has

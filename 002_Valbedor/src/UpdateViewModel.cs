@@ -352,6 +352,7 @@ namespace Valbedor
                 // timeout or error end.
                 CanCancel = false;
                 UpdateError = false;
+                UpdateTimeOut = false;
                 UpdatingDisplayReset();
             });
         }

@@ -436,9 +436,8 @@ namespace Valbedor
                         buttonEffect.Play();
                 }
             }
-            // If both flags were ever set, the quit dialogue's checks run first and this
-            // else-branch then skips star input.
-            if (overproducingDialogue)
+            // While the quit dialogue is open it takes every click: nothing behind it is selected.
+            else if (overproducingDialogue)
             {
                 if (Vector2.DistanceSquared(cursorPos, new Vector2(595, 437)) < 900 && leftClicked)
                 {

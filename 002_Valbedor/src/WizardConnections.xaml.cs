@@ -17,10 +17,11 @@ namespace Valbedor
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
-            // The tap handler is attached while a binding context is set and detached when it is
-            // cleared.
+            // The tap handler is attached once while a binding context is set and detached when it
+            // is cleared.
             if (BindingContext != null)
             {
+                AccordionSectionView.TappedEvent -= AccordionSectionView_TappedEvent;
                 AccordionSectionView.TappedEvent += AccordionSectionView_TappedEvent;
             }
             else

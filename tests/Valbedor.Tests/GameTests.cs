@@ -147,25 +147,23 @@ namespace Valbedor.Tests
             Assert.NotSame(before, Player.CurrentHex);
             Assert.DoesNotContain(Player.CurrentHex.Neighbors, h => h == enemy.CurrentHex);
 
-            // At the board's edge every safe hex is next to the enemy, and the hex straight away
-            // from it holds a gate: the retreat takes a free hex, not the gate.
+            // At the board's edge every safe hex is next to the other side, and the hex straight
+            // away from it holds a gate: a fleet that attacks there and then retreats takes a free
+            // hex, not the gate.
             Board board = ValbedorGame.activeSystem.board;
-            Player.moveTo(board.Hexes[0, 12]);
-            enemy.moveTo(board.Hexes[0, 13]);
-            battle = new Battle(Player, enemy, ValbedorFaction.Player);
-            battle.updateBattle(true);
-            battle.updateBattle(false);
-            while (!battle.updateBattle(false)) { }
+            void Retreat(Hex player, Hex enemyAt, ValbedorFaction attacker)
+            {
+                Player.moveTo(player);
+                enemy.moveTo(enemyAt);
+                battle = new Battle(Player, enemy, attacker);
+                battle.updateBattle(true);
+                battle.updateBattle(false);
+                while (!battle.updateBattle(false)) { }
+            }
+            Retreat(board.Hexes[0, 12], board.Hexes[0, 13], ValbedorFaction.Player);
             Assert.NotSame(board.Hexes[0, 12], Player.CurrentHex);
             Assert.Null(Player.CurrentHex.MyGate);
-
-            // The same for an enemy fleet retreating beside the player's gate.
-            Player.moveTo(board.Hexes[9, 6]);
-            enemy.moveTo(board.Hexes[9, 7]);
-            battle = new Battle(Player, enemy, ValbedorFaction.Enemy);
-            battle.updateBattle(true);
-            battle.updateBattle(false);
-            while (!battle.updateBattle(false)) { }
+            Retreat(board.Hexes[9, 6], board.Hexes[9, 7], ValbedorFaction.Enemy);
             Assert.NotSame(board.Hexes[9, 7], enemy.CurrentHex);
             Assert.Null(enemy.CurrentHex.MyGate);
         }
