@@ -239,7 +239,7 @@ namespace Valbedor
                             await NetworkModel.Query_LAN();
                         }
                         while (NetworkModel.LAN_ipaddr == "0.0.0.0" && tries < 10);
-                        // One more LAN query after a valid address so the remaining LAN fields are
+                        // One more LAN query after the loop so the remaining LAN fields are
                         // refreshed once the address is settled.
                         await NetworkModel.Query_LAN();
                     }
