@@ -42,10 +42,6 @@ namespace Valbedor
                 DependencyService.Get<IStatusBarStyleManager>().SetDarkTheme();
             }
 
-            pulseText = new Animation();
-            ShowScanningText = new Animation();
-            HideScanningText = new Animation();
-
             animate = new Animation();
 
 

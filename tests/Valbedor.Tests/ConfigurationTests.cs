@@ -224,10 +224,7 @@ namespace Valbedor.Tests
             await Ui(() => list.SelectedAccessPoint = list.AccessPointList.First(a => a.Ssid == "Cafe"));
             await Until(() => Top is RootMasterDetailPage);
             await Until(() => !GlobalResources.Current.IsBusy, 30);
-            int asked = Product.Received.Skip(sent).Count(l => l == "?WAN");
-            Assert.InRange(asked, 1, 12);
-            await Task.Delay(2000);
-            Assert.Equal(asked, Product.Received.Skip(sent).Count(l => l == "?WAN"));
+            await AskedThenStopped("?WAN", sent, 1, 12);
         }
 
         [Fact]

@@ -300,10 +300,7 @@ namespace Valbedor.Tests
             int sent = Product.Received.Count;
             Product.Notify("!LAN disconnected", "!LAN connected");
             await Task.Delay(17000);
-            int asked = Product.Received.Skip(sent).Count(l => l == "?LAN");
-            Assert.InRange(asked, 2, 14);
-            await Task.Delay(2000);
-            Assert.Equal(asked, Product.Received.Skip(sent).Count(l => l == "?LAN"));
+            await AskedThenStopped("?LAN", sent, 2, 14);
         }
     }
 }

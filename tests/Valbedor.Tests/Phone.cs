@@ -108,6 +108,18 @@ namespace Valbedor.Tests
         }
 
         /// <summary>
+        /// The product was sent the query between min and max times since it had received sent
+        /// lines, and is sent it no more.
+        /// </summary>
+        public static async Task AskedThenStopped(string query, int sent, int min, int max)
+        {
+            int asked = Product.Received.Skip(sent).Count(l => l == query);
+            Assert.InRange(asked, min, max);
+            await Task.Delay(2000);
+            Assert.Equal(asked, Product.Received.Skip(sent).Count(l => l == query));
+        }
+
+        /// <summary>
         /// From Discovery, scans and connects as Discovery does, but without the pages it opens.
         /// </summary>
         public static async Task<SimulatedProduct> Connect()

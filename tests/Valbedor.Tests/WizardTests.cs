@@ -117,10 +117,7 @@ namespace Valbedor.Tests
             Product.Notify("!LAN connected");
             await Until(() => status.Text == "Connecting...");
             await Task.Delay(17000);
-            int asked = Product.Received.Skip(sent).Count(l => l == "?LAN");
-            Assert.InRange(asked, 1, 12);
-            await Task.Delay(2000);
-            Assert.Equal(asked, Product.Received.Skip(sent).Count(l => l == "?LAN"));
+            await AskedThenStopped("?LAN", sent, 1, 12);
             Assert.Equal("Connecting...", status.Text);
         }
 
@@ -180,10 +177,7 @@ namespace Valbedor.Tests
             await Join();
             await Until(() => vm.NetworkStatus == "1", 10);
             await Until(() => !GlobalResources.Current.IsBusy, 30);
-            int asked = Product.Received.Skip(sent).Count(l => l == "?WAN");
-            Assert.InRange(asked, 1, 12);
-            await Task.Delay(2000);
-            Assert.Equal(asked, Product.Received.Skip(sent).Count(l => l == "?WAN"));
+            await AskedThenStopped("?WAN", sent, 1, 12);
 
             Product.Wan.Static = false;
             await Join();
