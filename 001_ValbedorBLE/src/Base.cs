@@ -65,8 +65,8 @@ namespace Valbedor.BLE
         /// </summary>
         public static event EventHandler<BleConnectState> ConnectStateChanged;
         public static event EventHandler<BleScanningState> ScanningStateChanged;
-        public static event System.EventHandler<string> ReceivedEvent;
-        public static event System.EventHandler<IDevice> DeviceFoundEvent;
+        public static event EventHandler<string> ReceivedEvent;
+        public static event EventHandler<IDevice> DeviceFoundEvent;
         /// <summary>
         /// Raises DeviceFoundEvent with the device as both sender and argument.
         /// </summary>
@@ -170,15 +170,7 @@ namespace Valbedor.BLE
             try
             {
                 await adapter.ConnectToDeviceAsync(currentDevice);
-                var open = await OpenComs();
-                if (open)
-                {
-                    IsConnected = true;
-                }
-                else
-                {
-                    IsConnected = false;
-                }
+                IsConnected = await OpenComs();
             }
             catch (Plugin.BLE.Abstractions.Exceptions.DeviceConnectionException ex)
             {
@@ -237,7 +229,7 @@ namespace Valbedor.BLE
                 var serv = await currentDevice.GetServicesAsync();
                 foreach (var s in serv)
                 {
-                    var charac = await s.GetCharacteristicsAsync();
+                    await s.GetCharacteristicsAsync();
                 }
 
                 // The 250 ms pauses between GATT steps give the stack time to settle between each
@@ -285,10 +277,9 @@ namespace Valbedor.BLE
             {
                 if (itm == 10)
                 {
-                    var str = byteList.ToArray();
-                    var resultMessage = System.Text.Encoding.UTF8.GetString(str);
-                    ReceivedMessageEvent(resultMessage.ToString());
-                    Parser.Init(resultMessage.ToString());
+                    var resultMessage = Encoding.UTF8.GetString(byteList.ToArray());
+                    ReceivedMessageEvent(resultMessage);
+                    Parser.Init(resultMessage);
                     byteList.Clear();
                 }
                 else
@@ -377,12 +368,11 @@ namespace Valbedor.BLE
 
             foreach (var itm in inputParts)
             {
-                data = System.Text.Encoding.UTF8.GetBytes(itm);
+                data = Encoding.UTF8.GetBytes(itm);
 
                 try
                 {
-                    var sending = System.Text.Encoding.UTF8.GetString(data);
-                    System.Diagnostics.Debug.WriteLine("Sending - " + sending);
+                    System.Diagnostics.Debug.WriteLine("Sending - " + itm);
 
                     if (Device.RuntimePlatform == "iOS")
                     {

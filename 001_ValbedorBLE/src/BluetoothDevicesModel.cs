@@ -28,11 +28,11 @@ namespace Valbedor.BLE
         /// </summary>
         public async Task<List<BluetoothPairedModel>> GetPairedDevices()
         {
-            List<string> qri = await CommandV2.GetData("?BPL");
+            List<string> lines = await CommandV2.GetData("?BPL");
 
             List<BluetoothPairedModel> devList = new List<BluetoothPairedModel>();
 
-            foreach (string line in qri)
+            foreach (string line in lines)
             {
                 BluetoothPairedModel dev = new BluetoothPairedModel();
 
@@ -59,18 +59,14 @@ namespace Valbedor.BLE
             // The address is wrapped in double quotes, e.g. #BPC "addr".
             string cmd = String.Format("#BPC \"{0}\"", addr);
 
-            bool r = await CommandV2.SendCommand(cmd);
-
-            return r;
+            return await CommandV2.SendCommand(cmd);
         }
 
         public async Task<bool> DisconnectPariedDevice(string addr)
         {
             string cmd = String.Format("#BPD \"{0}\"", addr);
 
-            bool r = await CommandV2.SendCommand(cmd);
-
-            return r;
+            return await CommandV2.SendCommand(cmd);
 
         }
 
@@ -78,19 +74,13 @@ namespace Valbedor.BLE
         {
             string cmd = String.Format("#BPF \"{0}\"", addr);
 
-            bool r = await CommandV2.SendCommand(cmd);
-
-            return r;
+            return await CommandV2.SendCommand(cmd);
         }
 
         public async Task<bool> ForgetAllPairedDevices()
         {
             // Same command as forgetting one device, but with no address argument.
-            string cmd = String.Format("#BPF");
-
-            bool r = await CommandV2.SendCommand(cmd);
-
-            return r;
+            return await CommandV2.SendCommand("#BPF");
         }
 
 

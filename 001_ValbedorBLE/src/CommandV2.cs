@@ -31,16 +31,16 @@ namespace Valbedor.BLE
         /// Sends a command with values, waits for a response
         /// returns the response
         /// </summary>
-        public static async Task<string> GetConfig(string commnad, string value)
+        public static async Task<string> GetConfig(string command, string value)
         {
             int timeout = 10000;
             // The reply slot is cleared before sending so an earlier reply cannot satisfy this
             // wait.
             Parser.response = null;
 
-            bool success = await Base.BleSendCommand(commnad + value);
+            bool success = await Base.BleSendCommand(command + value);
             if (!success)
-                Valbedor.BLE.PingTimer.SendFailed();
+                PingTimer.SendFailed();
 
             DateTime startTime = DateTime.Now;
 
@@ -105,7 +105,7 @@ namespace Valbedor.BLE
 
             bool success = await Base.BleSendCommand(query);
             if (!success)
-                Valbedor.BLE.PingTimer.SendFailed();
+                PingTimer.SendFailed();
 
             DateTime startTime = DateTime.Now;
 
@@ -144,13 +144,13 @@ namespace Valbedor.BLE
             return result;
         }
 
-        public static async Task<List<string>> GetData(string commnad)
+        public static async Task<List<string>> GetData(string command)
         {
             List<string> Result = new List<string>();
 
-            bool success = await Base.BleSendCommand(commnad);
+            bool success = await Base.BleSendCommand(command);
             if (!success)
-                Valbedor.BLE.PingTimer.SendFailed();
+                PingTimer.SendFailed();
 
             DateTime startTime = DateTime.Now;
 
@@ -202,7 +202,7 @@ namespace Valbedor.BLE
         {
             bool success = await Base.BleSendCommand(cmd);
             if (!success)
-                Valbedor.BLE.PingTimer.SendFailed();
+                PingTimer.SendFailed();
 
             DateTime startTime = DateTime.Now;
 
@@ -233,12 +233,7 @@ namespace Valbedor.BLE
 
             var result = await task.WithTimeout<bool>(5000);
             Parser.response = null;
-            if (!result)
-            {
-                return false;
-            }
-
-            return true;
+            return result;
         }
 
         /// <summary>
@@ -274,10 +269,7 @@ namespace Valbedor.BLE
 
             var result = await task.WithTimeout<bool>(5000);
             Parser.response = null;
-            if (!result)
-                return false;
-
-            return true;
+            return result;
         }
     }
 }

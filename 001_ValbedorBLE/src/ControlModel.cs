@@ -1,5 +1,3 @@
-using Valbedor.BLE;
-using Plugin.BLE.Abstractions.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -95,20 +93,17 @@ namespace Valbedor.BLE
 
         public async Task<bool> SendMSRCommand(string cmd)
         {
-            bool r = await CommandV2.SendCommand("#MSR " + cmd);
-            return r;
+            return await CommandV2.SendCommand("#MSR " + cmd);
         }
 
         public async Task<bool> SelectSourceCommand(string cmd)
         {
-            bool r = await CommandV2.SendCommand("#SRC " + cmd);
-            return r;
+            return await CommandV2.SendCommand("#SRC " + cmd);
         }
 
         public async Task<bool> SelectAudioInputCommand(string cmd)
         {
-            bool r = await CommandV2.SendCommand("#SAI " + cmd);
-            return r;
+            return await CommandV2.SendCommand("#SAI " + cmd);
         }
         #endregion
 
@@ -149,12 +144,12 @@ namespace Valbedor.BLE
             }
             // The progress bar follows the reported volume even in standby or mute, where the text
             // does not show it.
-            VolumeProgress = SetVolumeProgress(sSplit[5]);
+            VolumeProgress = GetVolumeProgress(sSplit[5]);
         }
 
         #endregion
 
-        #region Respsone Handler
+        #region Response Handler
 
         public void handelOFF_Notification()
         {
@@ -213,7 +208,7 @@ namespace Valbedor.BLE
                 }
             }
 
-            VolumeProgress = SetVolumeProgress(sSplit[1]);
+            VolumeProgress = GetVolumeProgress(sSplit[1]);
         }
 
         private void ShowMute()
@@ -236,7 +231,7 @@ namespace Valbedor.BLE
             Input = sSplit[2];
             Mute = sSplit[3] == "1";
             Volume = Mute ? "Mute" : sSplit[4];
-            VolumeProgress = SetVolumeProgress(sSplit[4]);
+            VolumeProgress = GetVolumeProgress(sSplit[4]);
             ProgressColour = Mute ? ProgressMute : ProgressActive;
         }
         #endregion
@@ -246,19 +241,13 @@ namespace Valbedor.BLE
         /// Maps a 0 to 99 volume to a 0.0 to 1.0 fraction, e.g. "50" gives 0.5; "99" is pinned to
         /// 1.0 so the bar fills. Non-numeric text throws.
         /// </summary>
-        private double SetVolumeProgress(string volume)
+        private double GetVolumeProgress(string volume)
         {
-            double rValue; 
-            
             if (volume == "99")
             {
-                rValue =  1.0;
+                return 1.0;
             }
-            else
-            {
-                rValue = Convert.ToDouble(volume) / 100;
-            }
-            return rValue;
+            return Convert.ToDouble(volume) / 100;
         }
         #endregion
     }

@@ -71,8 +71,7 @@ namespace Valbedor.BLE
             {
                 // Only the first char is read as a digit. Example: "4C" gives 4. A non-digit first
                 // char throws FormatException.
-                var temp = value.Substring(0, 1);
-                returnvalue = int.Parse(temp);
+                returnvalue = int.Parse(value.Substring(0, 1));
             }
             return returnvalue;
         }
@@ -102,16 +101,12 @@ namespace Valbedor.BLE
         {
             // Device addresses are 1-based and the index is 0-based. Example: "2A" gives 1, and
             // IntToString_Addr(1) gives "2A".
-            var temp = value.Substring(0, 1);
-            int returnvalue = int.Parse(temp) - 1;
-            return returnvalue;
+            return int.Parse(value.Substring(0, 1)) - 1;
         }
 
         public static string IntToString_Addr(int value)
         {
-            value = value + 1;
-            var temp = string.Format("{0}A", value.ToString());
-            return temp;
+            return string.Format("{0}A", value + 1);
         }
 
         public static int StringToInt_StartVolume(string value)
@@ -134,17 +129,11 @@ namespace Valbedor.BLE
         }
         public static string IntToString_StartVolume(int value)
         {
-            var temp = "";
             if (value == 0)
             {
-                temp = "27";
+                return "27";
             }
-            else
-            {
-                value += 27;
-                temp = value.ToString();
-            }
-            return temp;
+            return (value + 27).ToString();
         }
 
         public static int StringToInt_MaxVolume(string value)
@@ -167,10 +156,7 @@ namespace Valbedor.BLE
         }
         public static string IntToString_MaxVolume(int value)
         {
-            var temp = "";
-            value += 28;
-            temp = value.ToString();
-            return temp;
+            return (value + 28).ToString();
         }
 
         /// <summary>
@@ -178,7 +164,7 @@ namespace Valbedor.BLE
         /// </summary>
         public static Boolean OnOffToBool(string value)
         {
-            switch (value.ToString().ToLower())
+            switch (value.ToLower())
             {
                 case "on":
                     return true;
@@ -191,16 +177,11 @@ namespace Valbedor.BLE
 
         public static string BoolToOnOFF(bool value)
         {
-            var temp = "";
-            if (value.ToString() == "True")
+            if (value)
             {
-                temp = "on";
+                return "on";
             }
-            else
-            {
-                temp = "off";
-            }
-            return temp;
+            return "off";
         }
     }
 }

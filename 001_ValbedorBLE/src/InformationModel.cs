@@ -60,9 +60,9 @@ namespace Valbedor.BLE
 
 			// Queries run in this order; a null or empty reply stops the loop, so later queries
 			// are skipped and their values keep their old contents.
-			string[] querey = new string[] { "?PID", "?PID bt", "?PID net" };
+			string[] queries = new string[] { "?PID", "?PID bt", "?PID net" };
 
-			foreach (string q in querey)
+			foreach (string q in queries)
 			{
 				string result = await CommandV2.GetQuery(q);
 				if (result == null) return;
@@ -105,9 +105,7 @@ namespace Valbedor.BLE
         public async Task Query_PID()
         {
 
-            string querey = "?PID";
-         
-            string result = await CommandV2.GetQuery(querey);
+            string result = await CommandV2.GetQuery("?PID");
             if (result == null) return;
 
             string[] sSplit = Utils.SmartSplit(result);

@@ -1,4 +1,3 @@
-using Valbedor.BLE;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -192,8 +191,7 @@ namespace Valbedor.BLE
            //
            public async Task Query_LAN()
         {
-               string query = "?LAN";
-               string result = await CommandV2.GetQuery(query);
+               string result = await CommandV2.GetQuery("?LAN");
                if (result == null)
                    return;
 
@@ -230,8 +228,7 @@ namespace Valbedor.BLE
         */
         public async Task Query_WAN()
         {
-               string query = "?WAN";
-               string result = await CommandV2.GetQuery(query);
+               string result = await CommandV2.GetQuery("?WAN");
                if (result == null)
                    return;
 
@@ -253,8 +250,7 @@ namespace Valbedor.BLE
         {
             // The first field of the "?SSI" reply becomes WAN_ssid. A null or empty reply leaves
             // the previous value in place.
-            string query = "?SSI";
-            string result = await CommandV2.GetQuery(query);
+            string result = await CommandV2.GetQuery("?SSI");
             if (result == null)
                 return;
 
@@ -282,9 +278,9 @@ SSI     "Valbedor"
         {
             // Holds the first field of a WPS notification as text, for example "1" in the sample
             // above. An empty value leaves WPSState unchanged.
-            string[] a = Utils.SmartSplit(value);
-            if (a.Length == 0) return;
-            WPSState = a[0];
+            string[] sSplit = Utils.SmartSplit(value);
+            if (sSplit.Length == 0) return;
+            WPSState = sSplit[0];
         }
 
         //LAN LINK state can be 1,0,
@@ -292,9 +288,9 @@ SSI     "Valbedor"
         {
             // Stores the link state as text rather than a number, so "1" or "0" comes through as
             // it was sent.
-            string[] a = Utils.SmartSplit(value);
-            if (a.Length == 0) return;
-            LANState = a[0];
+            string[] sSplit = Utils.SmartSplit(value);
+            if (sSplit.Length == 0) return;
+            LANState = sSplit[0];
         }
 
 
@@ -304,9 +300,9 @@ SSI     "Valbedor"
         /// </summary>
         public void handelWAN_ResposneParameter(string value)
         {
-            string[] a = Utils.SmartSplit(value);
-            if (a.Length == 0) return;
-            WANState = a[0];
+            string[] sSplit = Utils.SmartSplit(value);
+            if (sSplit.Length == 0) return;
+            WANState = sSplit[0];
         }
 
         #endregion
@@ -317,31 +313,31 @@ SSI     "Valbedor"
         /// </summary>
         public async Task<List<AccessPointModel>> ScanWifi()
         {
-            List<string> qri = await CommandV2.GetData("?APL");
+            List<string> lines = await CommandV2.GetData("?APL");
 
-            List<AccessPointModel> apl = new List<AccessPointModel>();
-            foreach (string line in qri)
+            List<AccessPointModel> accessPoints = new List<AccessPointModel>();
+            foreach (string line in lines)
             {
                 AccessPointModel ap = new AccessPointModel();
 
                 string[] sSplit = Utils.SmartSplit(line);
                 // An empty line ends the scan early and returns the list without the trailing
                 // "other network" entry.
-                if (sSplit.Length == 0) return apl;
+                if (sSplit.Length == 0) return accessPoints;
 
                 ap.Ssid = sSplit[0];
-                int qu = int.Parse(sSplit[1]);
+                int quality = int.Parse(sSplit[1]);
                 // Values below 25 are all caught by this first test, so 22 to 24 never reach the
                 // next branch.
-                if (qu < 25)
+                if (quality < 25)
                 {
                     ap.Quality = 25;
                 }
-                else if (qu >= 22 && qu < 50)
+                else if (quality >= 22 && quality < 50)
                 {
                     ap.Quality = 50;
                 }
-                else if (qu >= 50 && qu < 75)
+                else if (quality >= 50 && quality < 75)
                 {
                     ap.Quality = 75;
                 }
@@ -350,13 +346,13 @@ SSI     "Valbedor"
                     ap.Quality = 100;
                 }
                 ap.Security = sSplit[2];
-                apl.Add(ap);
+                accessPoints.Add(ap);
             }
 
             // A blank, open entry flagged IsOther is always added last after a full scan, so the
             // user can type in a hidden network.
-            apl.Add(new AccessPointModel() { Ssid = "", Security = "OPEN", SecurityInt = 0, IsOther = true });
-            return apl;
+            accessPoints.Add(new AccessPointModel() { Ssid = "", Security = "OPEN", SecurityInt = 0, IsOther = true });
+            return accessPoints;
         }
 
         public async Task<bool> Set_LAN()
@@ -367,9 +363,7 @@ SSI     "Valbedor"
             string cmd = string.Format("#LIP {0} \"{1}\" \"{2}\" \"{3}\" \"{4}\" \"{5}\"",
                 Convert.ToInt32(!LAN_dhcp), LAN_ipaddr, LAN_netmask, LAN_gateway, LAN_dns1, LAN_dns2, LAN_mac);
 
-            bool r = await CommandV2.SendCommand(cmd);
-
-            return r;
+            return await CommandV2.SendCommand(cmd);
 
         }
 
@@ -380,9 +374,7 @@ SSI     "Valbedor"
             string cmd = string.Format("#WIP {0} \"{1}\" \"{2}\" \"{3}\" \"{4}\" \"{5}\"",
                 Convert.ToInt32(!WAN_dhcp), WAN_ipaddr, WAN_netmask, WAN_gateway, WAN_dns1, WAN_dns2, WAN_mac);
 
-            bool r = await CommandV2.SendCommand(cmd);
-
-            return r;
+            return await CommandV2.SendCommand(cmd);
         }
 
         public async Task<bool> ConnectToAccessPoint(AccessPointModel ap)
@@ -392,9 +384,7 @@ SSI     "Valbedor"
             string cmd = string.Format("#APC \"{0}\" {1} \"{2}\"",
                 ap.Ssid, ap.Security, ap.Passphrase);
 
-            bool r = await CommandV2.SendCommand(cmd);
-
-            return r;
+            return await CommandV2.SendCommand(cmd);
 
         }
 
@@ -404,23 +394,17 @@ SSI     "Valbedor"
         /// </summary>
         public async Task<bool> ForgetAccessPoint()
         {
-            string cmd = "#APF";
-            bool r = await CommandV2.SendCommand(cmd);
-            return r;
+            return await CommandV2.SendCommand("#APF");
         }
 
         public async Task<bool> EnableWPS()
         {
-            string cmd = "#WPS";
-            bool r = await CommandV2.SendCommand(cmd);
-            return r;
+            return await CommandV2.SendCommand("#WPS");
         }
 
         public async Task<bool> EnableAccessPointMode()
         {
-            string cmd = "#P2P";
-            bool r = await CommandV2.SendCommand(cmd);
-            return r;
+            return await CommandV2.SendCommand("#P2P");
         }
     }
 }

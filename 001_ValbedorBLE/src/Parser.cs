@@ -15,7 +15,7 @@ namespace Valbedor.BLE
         //For Responding to Commands
         public static string response;
         Boolean foundStart;
-        StringBuilder s = new StringBuilder();
+        StringBuilder dataBlock = new StringBuilder();
 
         public void Init(string value)
         {
@@ -40,7 +40,7 @@ namespace Valbedor.BLE
                     default:
                         if (foundStart)
                         {
-                            s.Append(value + Environment.NewLine);
+                            dataBlock.Append(value + Environment.NewLine);
                             break;
                         }
                         else
@@ -72,9 +72,9 @@ namespace Valbedor.BLE
                 case "*DAS":
                     if (foundStart)
                     {
-                        s.Append(value);
-                        response = s.ToString();
-                        s.Clear();
+                        dataBlock.Append(value);
+                        response = dataBlock.ToString();
+                        dataBlock.Clear();
                         foundStart = false;
                     }
                     break;
@@ -83,7 +83,6 @@ namespace Valbedor.BLE
                     break;
 
             }
-            return;
         }
 
         /// <summary>

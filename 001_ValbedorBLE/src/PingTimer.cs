@@ -31,12 +31,11 @@ namespace Valbedor.BLE
 
         private async static void SendPing()
         {
-            var png = await CommandV2.SendPNG();
-            if (!png)
+            if (!await CommandV2.SendPNG())
             {
                 CancelPing();
                 await Base.BleDisconnectDevice();
-                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Lost Connection",
+                await Application.Current.MainPage.DisplayAlert("Lost Connection",
                     "Connection to the Device has been Lost", "OK");
             }
         }
@@ -60,7 +59,7 @@ namespace Valbedor.BLE
             try
             {
                 await Base.BleDisconnectDevice();
-                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Lost Connection",
+                await Application.Current.MainPage.DisplayAlert("Lost Connection",
                     "Connection to the Device has been Lost", "OK");
             }
             catch (Exception)

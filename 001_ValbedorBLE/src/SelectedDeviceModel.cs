@@ -1,5 +1,3 @@
-using Valbedor.BLE;
-
 namespace Valbedor.BLE
 {
     /// <summary>

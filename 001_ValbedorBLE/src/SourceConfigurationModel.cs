@@ -816,10 +816,10 @@ namespace Valbedor.BLE
         {
             // Queries the unit with ?CGS and expects one reply line per source; a null reply
             // leaves every slot holding its earlier values.
-            List<string> qri = await CommandV2.GetData("?CGS");
-            if (qri == null)
+            List<string> lines = await CommandV2.GetData("?CGS");
+            if (lines == null)
                 return;
-            foreach (var line in qri)
+            foreach (var line in lines)
             {
                 // Each line splits into at least five fields: slot number, input type, legend,
                 // control type, address; a shorter line throws IndexOutOfRangeException on the
@@ -838,137 +838,137 @@ namespace Valbedor.BLE
                     case "0":
                         // All three conversions run before any property is set, so a converter
                         // that throws leaves this slot wholly unchanged.
-                        int ip = Converters.StringToInt_SourceInput(sSplit[1]);
-                        int ct = Converters.StringToInt_CommsType(sSplit[3]);
-                        int sa = Converters.StringToInt_Addr(sSplit[4]);
+                        int input = Converters.StringToInt_SourceInput(sSplit[1]);
+                        int ctype = Converters.StringToInt_CommsType(sSplit[3]);
+                        int addr = Converters.StringToInt_Addr(sSplit[4]);
                         // Stores the first field itself, so SRC_n keeps the unit's exact text, for
                         // example "0".
                         SRC_0 = sSplit[0];
-                        SRC_0_Input = ip;
+                        SRC_0_Input = input;
                         SRC_0_Legend = sSplit[2];
-                        SRC_0_CType = ct;
-                        SRC_0_Addr = sa;
+                        SRC_0_CType = ctype;
+                        SRC_0_Addr = addr;
                         break;
 
                     case "1":
 
-                        ip = Converters.StringToInt_SourceInput(sSplit[1]);
-                        ct = Converters.StringToInt_CommsType(sSplit[3]);
-                        sa = Converters.StringToInt_Addr(sSplit[4]);
+                        input = Converters.StringToInt_SourceInput(sSplit[1]);
+                        ctype = Converters.StringToInt_CommsType(sSplit[3]);
+                        addr = Converters.StringToInt_Addr(sSplit[4]);
                         SRC_1 = sSplit[0];
-                        SRC_1_Input = ip;
+                        SRC_1_Input = input;
                         SRC_1_Legend = sSplit[2];
-                        SRC_1_CType = ct;
-                        SRC_1_Addr = sa;
+                        SRC_1_CType = ctype;
+                        SRC_1_Addr = addr;
                         break;
                     case "2":
-                        ip = Converters.StringToInt_SourceInput(sSplit[1]);
-                        ct = Converters.StringToInt_CommsType(sSplit[3]);
-                        sa = Converters.StringToInt_Addr(sSplit[4]);
+                        input = Converters.StringToInt_SourceInput(sSplit[1]);
+                        ctype = Converters.StringToInt_CommsType(sSplit[3]);
+                        addr = Converters.StringToInt_Addr(sSplit[4]);
                         SRC_2 = sSplit[0];
-                        SRC_2_Input = ip;
+                        SRC_2_Input = input;
                         SRC_2_Legend = sSplit[2];
-                        SRC_2_CType = ct;
-                        SRC_2_Addr = sa;
+                        SRC_2_CType = ctype;
+                        SRC_2_Addr = addr;
                         break;
 
                     case "3":
-                        ip = Converters.StringToInt_SourceInput(sSplit[1]);
-                        ct = Converters.StringToInt_CommsType(sSplit[3]);
-                        sa = Converters.StringToInt_Addr(sSplit[4]);
+                        input = Converters.StringToInt_SourceInput(sSplit[1]);
+                        ctype = Converters.StringToInt_CommsType(sSplit[3]);
+                        addr = Converters.StringToInt_Addr(sSplit[4]);
                         SRC_3 = sSplit[0];
-                        SRC_3_Input = ip;
+                        SRC_3_Input = input;
                         SRC_3_Legend = sSplit[2];
-                        SRC_3_CType = ct;
-                        SRC_3_Addr = sa;
+                        SRC_3_CType = ctype;
+                        SRC_3_Addr = addr;
                         break;
 
                     case "4":
-                        ip = Converters.StringToInt_SourceInput(sSplit[1]);
-                        ct = Converters.StringToInt_CommsType(sSplit[3]);
-                        sa = Converters.StringToInt_Addr(sSplit[4]);
+                        input = Converters.StringToInt_SourceInput(sSplit[1]);
+                        ctype = Converters.StringToInt_CommsType(sSplit[3]);
+                        addr = Converters.StringToInt_Addr(sSplit[4]);
                         SRC_4 = sSplit[0];
-                        SRC_4_Input = ip;
+                        SRC_4_Input = input;
                         SRC_4_Legend = sSplit[2];
-                        SRC_4_CType = ct;
-                        SRC_4_Addr = sa;
+                        SRC_4_CType = ctype;
+                        SRC_4_Addr = addr;
                         break;
 
                     case "5":
-                        ip = Converters.StringToInt_SourceInput(sSplit[1]);
-                        ct = Converters.StringToInt_CommsType(sSplit[3]);
-                        sa = Converters.StringToInt_Addr(sSplit[4]);
+                        input = Converters.StringToInt_SourceInput(sSplit[1]);
+                        ctype = Converters.StringToInt_CommsType(sSplit[3]);
+                        addr = Converters.StringToInt_Addr(sSplit[4]);
                         SRC_5 = sSplit[0];
-                        SRC_5_Input = ip;
+                        SRC_5_Input = input;
                         SRC_5_Legend = sSplit[2];
-                        SRC_5_CType = ct;
-                        SRC_5_Addr = sa;
+                        SRC_5_CType = ctype;
+                        SRC_5_Addr = addr;
                         break;
 
                     case "6":
-                        ip = Converters.StringToInt_SourceInput(sSplit[1]);
-                        ct = Converters.StringToInt_CommsType(sSplit[3]);
-                        sa = Converters.StringToInt_Addr(sSplit[4]);
+                        input = Converters.StringToInt_SourceInput(sSplit[1]);
+                        ctype = Converters.StringToInt_CommsType(sSplit[3]);
+                        addr = Converters.StringToInt_Addr(sSplit[4]);
                         SRC_6 = sSplit[0];
-                        SRC_6_Input = ip;
+                        SRC_6_Input = input;
                         SRC_6_Legend = sSplit[2];
-                        SRC_6_CType = ct;
-                        SRC_6_Addr = sa;
+                        SRC_6_CType = ctype;
+                        SRC_6_Addr = addr;
                         break;
 
                     case "7":
-                        ip = Converters.StringToInt_SourceInput(sSplit[1]);
-                        ct = Converters.StringToInt_CommsType(sSplit[3]);
-                        sa = Converters.StringToInt_Addr(sSplit[4]);
+                        input = Converters.StringToInt_SourceInput(sSplit[1]);
+                        ctype = Converters.StringToInt_CommsType(sSplit[3]);
+                        addr = Converters.StringToInt_Addr(sSplit[4]);
                         SRC_7 = sSplit[0];
-                        SRC_7_Input = ip;
+                        SRC_7_Input = input;
                         SRC_7_Legend = sSplit[2];
-                        SRC_7_CType = ct;
-                        SRC_7_Addr = sa;
+                        SRC_7_CType = ctype;
+                        SRC_7_Addr = addr;
                         break;
 
                     case "8":
-                        ip = Converters.StringToInt_SourceInput(sSplit[1]);
-                        ct = Converters.StringToInt_CommsType(sSplit[3]);
-                        sa = Converters.StringToInt_Addr(sSplit[4]);
+                        input = Converters.StringToInt_SourceInput(sSplit[1]);
+                        ctype = Converters.StringToInt_CommsType(sSplit[3]);
+                        addr = Converters.StringToInt_Addr(sSplit[4]);
                         SRC_8 = sSplit[0];
-                        SRC_8_Input = ip;
+                        SRC_8_Input = input;
                         SRC_8_Legend = sSplit[2];
-                        SRC_8_CType = ct;
-                        SRC_8_Addr = sa;
+                        SRC_8_CType = ctype;
+                        SRC_8_Addr = addr;
                         break;
 
                     case "9":
-                        ip = Converters.StringToInt_SourceInput(sSplit[1]);
-                        ct = Converters.StringToInt_CommsType(sSplit[3]);
-                        sa = Converters.StringToInt_Addr(sSplit[4]);
+                        input = Converters.StringToInt_SourceInput(sSplit[1]);
+                        ctype = Converters.StringToInt_CommsType(sSplit[3]);
+                        addr = Converters.StringToInt_Addr(sSplit[4]);
                         SRC_9 = sSplit[0];
-                        SRC_9_Input = ip;
+                        SRC_9_Input = input;
                         SRC_9_Legend = sSplit[2];
-                        SRC_9_CType = ct;
-                        SRC_9_Addr = sa;
+                        SRC_9_CType = ctype;
+                        SRC_9_Addr = addr;
                         break;
 
                     case "10":
-                        ip = Converters.StringToInt_SourceInput(sSplit[1]);
-                        ct = Converters.StringToInt_CommsType(sSplit[3]);
-                        sa = Converters.StringToInt_Addr(sSplit[4]);
+                        input = Converters.StringToInt_SourceInput(sSplit[1]);
+                        ctype = Converters.StringToInt_CommsType(sSplit[3]);
+                        addr = Converters.StringToInt_Addr(sSplit[4]);
                         SRC_10 = sSplit[0];
-                        SRC_10_Input = ip;
+                        SRC_10_Input = input;
                         SRC_10_Legend = sSplit[2];
-                        SRC_10_CType = ct;
-                        SRC_10_Addr = sa;
+                        SRC_10_CType = ctype;
+                        SRC_10_Addr = addr;
                         break;
 
                     case "11":
-                        ip = Converters.StringToInt_SourceInput(sSplit[1]);
-                        ct = Converters.StringToInt_CommsType(sSplit[3]);
-                        sa = Converters.StringToInt_Addr(sSplit[4]);
+                        input = Converters.StringToInt_SourceInput(sSplit[1]);
+                        ctype = Converters.StringToInt_CommsType(sSplit[3]);
+                        addr = Converters.StringToInt_Addr(sSplit[4]);
                         SRC_11 = sSplit[0];
-                        SRC_11_Input = ip;
+                        SRC_11_Input = input;
                         SRC_11_Legend = sSplit[2];
-                        SRC_11_CType = ct;
-                        SRC_11_Addr = sa;
+                        SRC_11_CType = ctype;
+                        SRC_11_Addr = addr;
                         break;
                 }
             }
@@ -1028,28 +1028,28 @@ namespace Valbedor.BLE
         public async Task<bool> StoreSourceConfig()
         {
             var result = true;
-            List<string> SourceItems = new List<string>();
+            List<string> commands = new List<string>();
             // Line layout: #CSS, the bare slot number, then the input, legend, control type and
             // address each in double quotes, for example #CSS 0 "Internal" "CD" "1C" "1A" with the
             // texts the converters give.
-            SourceItems.Add($"#CSS {SRC_0} \"{Converters.IntToString_SourceInput(SRC_0_Input)}\" \"{SRC_0_Legend}\" \"{Converters.IntToString_CommsType(SRC_0_CType, SRC_0_Input)}\" \"{Converters.IntToString_Addr(SRC_0_Addr)}\"");
-            SourceItems.Add($"#CSS {SRC_1} \"{Converters.IntToString_SourceInput(SRC_1_Input)}\" \"{SRC_1_Legend}\" \"{Converters.IntToString_CommsType(SRC_1_CType, SRC_1_Input)}\" \"{Converters.IntToString_Addr(SRC_1_Addr)}\"");
-            SourceItems.Add($"#CSS {SRC_2} \"{Converters.IntToString_SourceInput(SRC_2_Input)}\" \"{SRC_2_Legend}\" \"{Converters.IntToString_CommsType(SRC_2_CType, SRC_2_Input)}\" \"{Converters.IntToString_Addr(SRC_2_Addr)}\"");
-            SourceItems.Add($"#CSS {SRC_3} \"{Converters.IntToString_SourceInput(SRC_3_Input)}\" \"{SRC_3_Legend}\" \"{Converters.IntToString_CommsType(SRC_3_CType, SRC_3_Input)}\" \"{Converters.IntToString_Addr(SRC_3_Addr)}\"");
-            SourceItems.Add($"#CSS {SRC_4} \"{Converters.IntToString_SourceInput(SRC_4_Input)}\" \"{SRC_4_Legend}\" \"{Converters.IntToString_CommsType(SRC_4_CType, SRC_4_Input)}\" \"{Converters.IntToString_Addr(SRC_4_Addr)}\"");
-            SourceItems.Add($"#CSS {SRC_5} \"{Converters.IntToString_SourceInput(SRC_5_Input)}\" \"{SRC_5_Legend}\" \"{Converters.IntToString_CommsType(SRC_5_CType, SRC_5_Input)}\" \"{Converters.IntToString_Addr(SRC_5_Addr)}\"");
-            SourceItems.Add($"#CSS {SRC_6} \"{Converters.IntToString_SourceInput(SRC_6_Input)}\" \"{SRC_6_Legend}\" \"{Converters.IntToString_CommsType(SRC_6_CType, SRC_6_Input)}\" \"{Converters.IntToString_Addr(SRC_6_Addr)}\"");
-            SourceItems.Add($"#CSS {SRC_7} \"{Converters.IntToString_SourceInput(SRC_7_Input)}\" \"{SRC_7_Legend}\" \"{Converters.IntToString_CommsType(SRC_7_CType, SRC_7_Input)}\" \"{Converters.IntToString_Addr(SRC_7_Addr)}\"");
-            SourceItems.Add($"#CSS {SRC_8} \"{Converters.IntToString_SourceInput(SRC_8_Input)}\" \"{SRC_8_Legend}\" \"{Converters.IntToString_CommsType(SRC_8_CType, SRC_8_Input)}\" \"{Converters.IntToString_Addr(SRC_8_Addr)}\"");
-            SourceItems.Add($"#CSS {SRC_9} \"{Converters.IntToString_SourceInput(SRC_9_Input)}\" \"{SRC_9_Legend}\" \"{Converters.IntToString_CommsType(SRC_9_CType, SRC_9_Input)}\" \"{Converters.IntToString_Addr(SRC_9_Addr)}\"");
-            SourceItems.Add($"#CSS {SRC_10} \"{Converters.IntToString_SourceInput(SRC_10_Input)}\" \"{SRC_10_Legend}\" \"{Converters.IntToString_CommsType(SRC_10_CType, SRC_10_Input)}\" \"{Converters.IntToString_Addr(SRC_10_Addr)}\"");
-            SourceItems.Add($"#CSS {SRC_11} \"{Converters.IntToString_SourceInput(SRC_11_Input)}\" \"{SRC_11_Legend}\" \"{Converters.IntToString_CommsType(SRC_11_CType, SRC_11_Input)}\" \"{Converters.IntToString_Addr(SRC_11_Addr)}\"");
+            commands.Add($"#CSS {SRC_0} \"{Converters.IntToString_SourceInput(SRC_0_Input)}\" \"{SRC_0_Legend}\" \"{Converters.IntToString_CommsType(SRC_0_CType, SRC_0_Input)}\" \"{Converters.IntToString_Addr(SRC_0_Addr)}\"");
+            commands.Add($"#CSS {SRC_1} \"{Converters.IntToString_SourceInput(SRC_1_Input)}\" \"{SRC_1_Legend}\" \"{Converters.IntToString_CommsType(SRC_1_CType, SRC_1_Input)}\" \"{Converters.IntToString_Addr(SRC_1_Addr)}\"");
+            commands.Add($"#CSS {SRC_2} \"{Converters.IntToString_SourceInput(SRC_2_Input)}\" \"{SRC_2_Legend}\" \"{Converters.IntToString_CommsType(SRC_2_CType, SRC_2_Input)}\" \"{Converters.IntToString_Addr(SRC_2_Addr)}\"");
+            commands.Add($"#CSS {SRC_3} \"{Converters.IntToString_SourceInput(SRC_3_Input)}\" \"{SRC_3_Legend}\" \"{Converters.IntToString_CommsType(SRC_3_CType, SRC_3_Input)}\" \"{Converters.IntToString_Addr(SRC_3_Addr)}\"");
+            commands.Add($"#CSS {SRC_4} \"{Converters.IntToString_SourceInput(SRC_4_Input)}\" \"{SRC_4_Legend}\" \"{Converters.IntToString_CommsType(SRC_4_CType, SRC_4_Input)}\" \"{Converters.IntToString_Addr(SRC_4_Addr)}\"");
+            commands.Add($"#CSS {SRC_5} \"{Converters.IntToString_SourceInput(SRC_5_Input)}\" \"{SRC_5_Legend}\" \"{Converters.IntToString_CommsType(SRC_5_CType, SRC_5_Input)}\" \"{Converters.IntToString_Addr(SRC_5_Addr)}\"");
+            commands.Add($"#CSS {SRC_6} \"{Converters.IntToString_SourceInput(SRC_6_Input)}\" \"{SRC_6_Legend}\" \"{Converters.IntToString_CommsType(SRC_6_CType, SRC_6_Input)}\" \"{Converters.IntToString_Addr(SRC_6_Addr)}\"");
+            commands.Add($"#CSS {SRC_7} \"{Converters.IntToString_SourceInput(SRC_7_Input)}\" \"{SRC_7_Legend}\" \"{Converters.IntToString_CommsType(SRC_7_CType, SRC_7_Input)}\" \"{Converters.IntToString_Addr(SRC_7_Addr)}\"");
+            commands.Add($"#CSS {SRC_8} \"{Converters.IntToString_SourceInput(SRC_8_Input)}\" \"{SRC_8_Legend}\" \"{Converters.IntToString_CommsType(SRC_8_CType, SRC_8_Input)}\" \"{Converters.IntToString_Addr(SRC_8_Addr)}\"");
+            commands.Add($"#CSS {SRC_9} \"{Converters.IntToString_SourceInput(SRC_9_Input)}\" \"{SRC_9_Legend}\" \"{Converters.IntToString_CommsType(SRC_9_CType, SRC_9_Input)}\" \"{Converters.IntToString_Addr(SRC_9_Addr)}\"");
+            commands.Add($"#CSS {SRC_10} \"{Converters.IntToString_SourceInput(SRC_10_Input)}\" \"{SRC_10_Legend}\" \"{Converters.IntToString_CommsType(SRC_10_CType, SRC_10_Input)}\" \"{Converters.IntToString_Addr(SRC_10_Addr)}\"");
+            commands.Add($"#CSS {SRC_11} \"{Converters.IntToString_SourceInput(SRC_11_Input)}\" \"{SRC_11_Legend}\" \"{Converters.IntToString_CommsType(SRC_11_CType, SRC_11_Input)}\" \"{Converters.IntToString_Addr(SRC_11_Addr)}\"");
 
             // Sends in sequence and waits for each before the next; every send runs even after one
             // fails.
-            foreach (var s in SourceItems)
+            foreach (var cmd in commands)
             {
-                result &= await CommandV2.SendCommand(s);
+                result &= await CommandV2.SendCommand(cmd);
             }
 
             // True only when every slot was stored.

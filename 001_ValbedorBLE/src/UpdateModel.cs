@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Plugin.BLE.Abstractions;
-using Plugin.BLE.Abstractions.Contracts;
 
 namespace Valbedor.BLE
 {
@@ -117,13 +115,13 @@ namespace Valbedor.BLE
         /// </summary>
         public void handelFUS_ResposneParameter(String value)
         {
-            String[] Values = Utils.SmartSplit(value);
-            if (Values.Length < 2) return;
+            String[] values = Utils.SmartSplit(value);
+            if (values.Length < 2) return;
             // Assigning a new object before filling it raises the change notification while
             // UpdateType and UpdateVersion are still unset.
             UpdateStart = new UpdatingModel();
-            UpdateStart.UpdateType = Values[0];
-            UpdateStart.UpdateVersion = Values[1];
+            UpdateStart.UpdateType = values[0];
+            UpdateStart.UpdateVersion = values[1];
 
         }
 
@@ -133,21 +131,21 @@ namespace Valbedor.BLE
         /// </summary>
         public void handelFUP_ResposneParameter(String value)
         {
-            String[] Values = Utils.SmartSplit(value);
-            if (Values.Length < 2) return;
+            String[] values = Utils.SmartSplit(value);
+            if (values.Length < 2) return;
 
-            UpdateProgress = Values[1];
+            UpdateProgress = values[1];
         }
 
         public void handelFUE_ResposneParameter(String value)
         {
-            String[] Values = Utils.SmartSplit(value);
-            if (Values.Length < 2) return;
+            String[] values = Utils.SmartSplit(value);
+            if (values.Length < 2) return;
             // Notification fires before UpdateType and UpdateComplete are assigned, as with
             // UpdateStart.
             UpdateEnd = new UpdatingModel();
-            UpdateEnd.UpdateType = Values[0];
-            UpdateEnd.UpdateComplete = Values[1];
+            UpdateEnd.UpdateType = values[0];
+            UpdateEnd.UpdateComplete = values[1];
         }
 
         /// <summary>
@@ -156,15 +154,14 @@ namespace Valbedor.BLE
         /// </summary>
         public async Task<UpdateCheckModel> CheckFirmwareUpdate()
         {
-            UpdateCheckModel UpdateCheckModel = new UpdateCheckModel();
-            String query = "?FUA";
-            String result = await CommandV2.GetQuery(query);
-            if (result == null) { UpdateCheckModel.IsError = true; return UpdateCheckModel; }
+            UpdateCheckModel updateCheck = new UpdateCheckModel();
+            String result = await CommandV2.GetQuery("?FUA");
+            if (result == null) { updateCheck.IsError = true; return updateCheck; }
             String[] sSplit = Utils.SmartSplit(result);
-            if (sSplit.Length < 2) { UpdateCheckModel.IsError = true; return UpdateCheckModel; }
-            UpdateCheckModel.Main = sSplit[0];
-            UpdateCheckModel.Net = sSplit[1];
-            return UpdateCheckModel;
+            if (sSplit.Length < 2) { updateCheck.IsError = true; return updateCheck; }
+            updateCheck.Main = sSplit[0];
+            updateCheck.Net = sSplit[1];
+            return updateCheck;
         }
 
         /// <summary>
@@ -173,8 +170,7 @@ namespace Valbedor.BLE
         /// </summary>
         public async Task<String> CheckFirmwareUpdate_Main()
         {
-            String query = "?FUA 0";
-            String result = await CommandV2.GetQuery(query);
+            String result = await CommandV2.GetQuery("?FUA 0");
             if (result == null) return "error";
             String[] sSplit = Utils.SmartSplit(result);
             if (sSplit.Length == 0) return "error";
@@ -183,8 +179,7 @@ namespace Valbedor.BLE
 
         public async Task<String> CheckFirmwareUpdate_Net()
         {
-            String query = "?FUA 1";
-            String result = await CommandV2.GetQuery(query);
+            String result = await CommandV2.GetQuery("?FUA 1");
             if (result == null) return "error";
             String[] sSplit = Utils.SmartSplit(result);
             if (sSplit.Length == 0) return "error";
@@ -196,23 +191,17 @@ namespace Valbedor.BLE
         /// The Main and Net variants differ only by the argument 0 or 1, matching the FUA query.
         /// </summary>
         public async Task<bool> StartUpdate() {
-            String cmd = "#FUP";
-            bool result = await CommandV2.SendCommand(cmd);
-            return result;
+            return await CommandV2.SendCommand("#FUP");
         }
 
         public async Task<bool> StartUpdate_Main()
         {
-            String cmd = "#FUP 0";
-            bool result = await CommandV2.SendCommand(cmd);
-            return result;
+            return await CommandV2.SendCommand("#FUP 0");
         }
 
         public async Task<bool> StartUpdate_Net()
         {
-            String cmd = "#FUP 1";
-            bool result = await CommandV2.SendCommand(cmd);
-            return result;
+            return await CommandV2.SendCommand("#FUP 1");
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Valbedor.BLE
             return retTask is Task<T> ? task.Result : default(T);
         }
 
-        public static Task<T> WithTimeout<T>(this Task<T> task, TimeSpan timeout) => WithTimeout<T>(task, (int)timeout.TotalMilliseconds);
+        public static Task<T> WithTimeout<T>(this Task<T> task, TimeSpan timeout) => WithTimeout(task, (int)timeout.TotalMilliseconds);
 
 
         /// <summary>
@@ -27,14 +27,14 @@ namespace Valbedor.BLE
         /// </summary>
         public static string[] SmartSplit(string line)
         {
-            List<string> rtrn = new List<string>();
+            List<string> items = new List<string>();
             int pos = 0;
-            bool incode = false;
-            char splitter = '\"';
+            bool inQuotes = false;
+            char quote = '\"';
             int start = -1;
             while (pos < line.Length)
             {
-                if (!incode)
+                if (!inQuotes)
                 {
                     if (start == -1)
                     {
@@ -42,9 +42,9 @@ namespace Valbedor.BLE
                         { pos++; continue; }
                         if (line[pos] == '\"' || line[pos] == '\'' || line[pos] == '`')
                         {
-                            splitter = line[pos];
+                            quote = line[pos];
                             start = ++pos;
-                            incode = true;
+                            inQuotes = true;
                             continue;
                         }
                         start = pos++;
@@ -52,7 +52,7 @@ namespace Valbedor.BLE
                     }
                     if (line[pos] == ' ' || line[pos] == '\t' || line[pos] == '\n')
                     {
-                        rtrn.Add(line.Substring(start, pos - start));
+                        items.Add(line.Substring(start, pos - start));
                         start = -1;
                         pos++;
                         continue;
@@ -67,18 +67,18 @@ namespace Valbedor.BLE
                         pos += 2;
                         continue;
                     }
-                    if (line[pos] == splitter)
+                    if (line[pos] == quote)
                     {
-                        rtrn.Add(line.Substring(start, pos - start));
+                        items.Add(line.Substring(start, pos - start));
                         start = -1;
-                        incode = false;
+                        inQuotes = false;
                     }
                     pos++;
                     continue;
                 }
             }
-            if (start != -1) rtrn.Add(line.Substring(start, Math.Min(pos, line.Length) - start));
-            return rtrn.ToArray();
+            if (start != -1) items.Add(line.Substring(start, Math.Min(pos, line.Length) - start));
+            return items.ToArray();
         }
 
         static public KeyValuePair<string, string> KeyValueSplit(string param)
@@ -88,13 +88,13 @@ namespace Valbedor.BLE
             Match getInner = Regex.Match(param, @"^([^:]+)");
             Match getOuter = Regex.Match(param, @":(.*)");
 
-            string GroupOne = getInner.Groups[1].Value;
-            string GroupTwo = getOuter.Groups[1].Value.Replace("\"", "");
+            string key = getInner.Groups[1].Value;
+            string value = getOuter.Groups[1].Value.Replace("\"", "");
 
-            if (String.IsNullOrEmpty(GroupOne) || String.IsNullOrEmpty(GroupTwo))
+            if (String.IsNullOrEmpty(key) || String.IsNullOrEmpty(value))
                 return new KeyValuePair<string, string>("", "");
 
-            return new KeyValuePair<string, string>(GroupOne, GroupTwo);
+            return new KeyValuePair<string, string>(key, value);
         }
 
 
