@@ -393,7 +393,7 @@ namespace Valbedor
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        await (Xamarin.Forms.Application.Current.MainPage).DisplayAlert("Connection Unsuccessful", "Make sure the device is turned on and in range.", "OK");
+                        await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Connection Unsuccessful", "Make sure the device is turned on and in range.", "OK");
                         RefreshPairedList();
                     });
                     return;

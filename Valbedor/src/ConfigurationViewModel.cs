@@ -136,7 +136,7 @@ namespace Valbedor
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
-                await (Xamarin.Forms.Application.Current.MainPage).Navigation.PushModalAsync(new BluetoothPairedDevices());
+                await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new BluetoothPairedDevices());
             });
         }
 
@@ -144,13 +144,13 @@ namespace Valbedor
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
-                await (Xamarin.Forms.Application.Current.MainPage).Navigation.PushModalAsync(new WPSEnabled());
+                await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new WPSEnabled());
             });
         }
 
         private async void WiFiScan()
         {
-            await (Xamarin.Forms.Application.Current.MainPage).Navigation.PushModalAsync(new WiFiAccessPoint());
+            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new WiFiAccessPoint());
         }
 
         private async void APMode()
@@ -176,7 +176,7 @@ namespace Valbedor
             IsBusy = true;
             // The await returns once the page is shown, so the LAN query fills in the fields while
             // the page is open.
-            await (Xamarin.Forms.Application.Current.MainPage).Navigation.PushModalAsync(staticIP);
+            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(staticIP);
 
             await NetworkModel.Query_LAN();
             IsBusy = false;
@@ -191,7 +191,7 @@ namespace Valbedor
             staticIP.BindingContext = this;
 
             IsBusy = true;
-            await (Xamarin.Forms.Application.Current.MainPage).Navigation.PushModalAsync(staticIP);
+            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(staticIP);
 
             await NetworkModel.Query_WAN();
             IsBusy = false;
@@ -202,22 +202,22 @@ namespace Valbedor
         {
             // The static IP page is closed before saving, and the IsEthernet value set on entry
             // picks LAN or WAN.
-            await (Xamarin.Forms.Application.Current.MainPage).Navigation.PopModalAsync();
+            await Xamarin.Forms.Application.Current.MainPage.Navigation.PopModalAsync();
 
             GlobalResources.Current.ShowIsSaving(true);
 
             if (NetworkModel.IsEthernet)
             {
                 storeItem = "Ethernet DHCP/Static";
-                bool r1 = await NetworkModel.Set_LAN();
-                GlobalResources.Current.ShowToastNotification(r1, "Store", storeItem);
+                bool stored = await NetworkModel.Set_LAN();
+                GlobalResources.Current.ShowToastNotification(stored, "Store", storeItem);
 
             }
             else
             {
                 storeItem = "WiFi DHCP/Static";
-                bool r2 = await NetworkModel.Set_WAN();
-                GlobalResources.Current.ShowToastNotification(r2, "Store", storeItem);
+                bool stored = await NetworkModel.Set_WAN();
+                GlobalResources.Current.ShowToastNotification(stored, "Store", storeItem);
             }
             
             GlobalResources.Current.ShowIsSaving(false);
@@ -228,7 +228,7 @@ namespace Valbedor
         {
             // Restores only the DHCP flag. Other address fields edited on the page are not
             // restored here.
-            await (Xamarin.Forms.Application.Current.MainPage).Navigation.PopModalAsync();
+            await Xamarin.Forms.Application.Current.MainPage.Navigation.PopModalAsync();
 
             if (NetworkModel.IsEthernet)
             {
@@ -242,14 +242,13 @@ namespace Valbedor
 
         private async void ForgetAccessPoint()
         {
-            var action = await (Xamarin.Forms.Application.Current.MainPage).DisplayAlert("Forget Wi-Fi Network", "Select OK to forget the connected Wi-Fi Network.", "OK", "Cancel");
+            var action = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Forget Wi-Fi Network", "Select OK to forget the connected Wi-Fi Network.", "OK", "Cancel");
             if (action)
             {
-                bool r1 = await NetworkModel.ForgetAccessPoint();
-                string c1 = "Forget Wi-Fi Network";
-                GlobalResources.Current.ShowToastNotification(r1, "Network", c1);
+                bool forgotten = await NetworkModel.ForgetAccessPoint();
+                GlobalResources.Current.ShowToastNotification(forgotten, "Network", "Forget Wi-Fi Network");
 
-                if (r1)
+                if (forgotten)
                 {
                     NetworkModel.WAN_ssid = "none";
                     NetworkModel.WAN_ipaddr = "0.0.0.0";
@@ -262,7 +261,7 @@ namespace Valbedor
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
-                await (Xamarin.Forms.Application.Current.MainPage).Navigation.PushModalAsync(new SourceConfiguration());
+                await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(new SourceConfiguration());
             });
 
         }      
@@ -294,7 +293,7 @@ namespace Valbedor
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    disconnect = await (Xamarin.Forms.Application.Current.MainPage).DisplayAlert("Reboot Required", "Disconnect now to apply Bluetooth Volume Control.", "Reboot", "Later");
+                    disconnect = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Reboot Required", "Disconnect now to apply Bluetooth Volume Control.", "Reboot", "Later");
 
                     if (disconnect)
                     {

@@ -117,7 +117,7 @@ namespace Valbedor
 
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }

@@ -357,7 +357,7 @@ namespace Valbedor
             }
         }
 
-        int n;
+        int devTapCount;
         private void UpdateLog(string value)
         {
             CommsLog.Add(new Comms { Command = value, SendReceive = "Sent: ", DateTimeNow = DateTime.Now });
@@ -378,10 +378,10 @@ namespace Valbedor
         private void ShowDevelopment()
         {
             // The counter wraps to zero on every eighth call.
-            n++;
-            if (n == 8)
+            devTapCount++;
+            if (devTapCount == 8)
             {
-                n = 0;
+                devTapCount = 0;
                 Application.Current.MainPage.Navigation.PushModalAsync(new Development());
             }
         }

@@ -2265,8 +2265,6 @@ namespace Valbedor
             // calls appear on top.
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
-            int eships = 0;
-            int pships = 0;
             Gate focusedGate = null;
 
             switch (scene)

@@ -217,27 +217,27 @@ namespace Valbedor
 
         string SecurityIntToString(int value)
         {
-            string v = "";
+            string security = "";
 
             switch (value)
             {
                 case 0:
-                    v = "OPEN";
+                    security = "OPEN";
                     break;
                 case 1:
-                    v = "WEP";
+                    security = "WEP";
                     break;
                 case 2:
-                    v = "WPA";
+                    security = "WPA";
                     break;
                 case 3:
-                    v = "WPA2";
+                    security = "WPA2";
                     break;
                 case 4:
-                    v = "WPA/WPA2";
+                    security = "WPA/WPA2";
                     break;
             }
-            return v;
+            return security;
         }
     }
 }

@@ -9,8 +9,8 @@ namespace Valbedor
     [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class Wizard : ContentPage
 	{
-        double h;
-        double w;
+        double height;
+        double width;
         WizardViewModel vm;
         public Wizard ()
 		{
@@ -25,10 +25,10 @@ namespace Valbedor
 
             // Height and Width are still -1 here because no layout pass has run, so these requests
             // are placeholders until MainPageSizeChanged sets the real size.
-            h = Height;
-            w = Width;
-            carouselWizard.HeightRequest = h;
-            carouselWizard.WidthRequest = w;
+            height = Height;
+            width = Width;
+            carouselWizard.HeightRequest = height;
+            carouselWizard.WidthRequest = width;
 
             vm = new WizardViewModel();
             BindingContext = vm;
@@ -47,11 +47,11 @@ namespace Valbedor
         /// </summary>
         void MainPageSizeChanged(object sender, EventArgs e)
         {
-            h = Height;
-            w = Width;
-            carouselWizard.HeightRequest = h;
-            carouselWizard.WidthRequest = w;
-            vm.SetHeight(h);
+            height = Height;
+            width = Width;
+            carouselWizard.HeightRequest = height;
+            carouselWizard.WidthRequest = width;
+            vm.SetHeight(height);
         }
 
         private void Vm_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -69,7 +69,7 @@ namespace Valbedor
 
         void AnimateLogo_Out()
         {
-            var len = (uint)1000;
+            uint len = 1000;
             // Fade and slide run together over the same 1000 ms, so the logo leaves upward as it
             // disappears.
             ValbedorSquare.FadeTo(0,len, Easing.CubicInOut);

@@ -42,7 +42,7 @@ namespace Valbedor
 
         async Task AnimateView(AccordionSectionView item)
         {
-            if ((object)item == null)
+            if (item == null)
                 return;
 
             // Waits before scrolling so the section can expand first.
