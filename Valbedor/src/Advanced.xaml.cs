@@ -2,9 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Plugin.BLE;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 
 namespace Valbedor
 {

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System;
-using CarouselView.FormsPlugin.Abstractions;
 using System.Threading.Tasks;
 
 namespace Valbedor

@@ -1,8 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Plugin.BLE.Abstractions.Contracts;
-
 namespace Valbedor
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
