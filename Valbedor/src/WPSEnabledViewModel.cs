@@ -92,13 +92,13 @@ namespace Valbedor
                 {
                     SecondsElapsed++;
 
-                    double CalculatedUpload = SecondsElapsed / MaxSeconds;
+                    double progress = SecondsElapsed / MaxSeconds;
                     // The last tick reaches 63/62, so the value is capped at 1.0.
-                    if (CalculatedUpload > 1.0)
+                    if (progress > 1.0)
                     {
-                        CalculatedUpload = 1.0;
+                        progress = 1.0;
                     }
-                    WpsProgress = (float)CalculatedUpload;
+                    WpsProgress = (float)progress;
 
                     return true;
                 }
@@ -129,7 +129,7 @@ namespace Valbedor
                 }
             }
 
-            WpsProgress = WpsProgress = 1.0F;
+            WpsProgress = 1.0F;
             WpsStatus = "EXITING WPS DISCOVERY";
 
             // Pushing the counter to the maximum stops the running timer on its next tick.

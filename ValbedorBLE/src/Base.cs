@@ -147,8 +147,7 @@ namespace Valbedor.BLE
             Console.WriteLine("NativeDevice - " + a.Device.NativeDevice);
             Console.WriteLine("********************************************* ");
 
-            var AdvertisementRecords = a.Device.AdvertisementRecords;
-            foreach (var itm in AdvertisementRecords)
+            foreach (var itm in a.Device.AdvertisementRecords)
             {
                 Console.WriteLine(itm.ToString());
             }
